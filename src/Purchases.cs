@@ -1,0 +1,28 @@
+using UnityEngine;
+
+public class Purchases
+{
+    public class PurchaseInfo
+    {
+        public int    Id;
+        public string Type;
+        public string Description;
+        public int    IntParam;
+        public string StringParam;
+        public int    Difficulty;
+        public string Faction;
+        public bool   SingleRun;
+        public string Notes; // annotation
+        /// <summary>
+        /// Marks entries for internal builds; nothing in this class filters them out.
+        /// </summary>
+        public bool   DevOnly; // only included for internal/testing builds
+    }
+
+    public static Purchases Load()
+    {
+        return ResourceManager.DeserializeFromTextFile<Purchases>("Game/Purchases");
+    }
+
+    public PurchaseInfo[] List;
+}
