@@ -304,6 +304,7 @@ public class GameLogic: FiniteStateMachine<GameLogic.State>
         {
             _progress.progress++;
             // Shows the banner at once, without a progress bar.
+            _showMission = true;
             UpdateMission(false);
         }
     }

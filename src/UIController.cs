@@ -1283,7 +1283,7 @@ public class UIController : FiniteStateMachine<UIController.State>
     /// GenPop and tutorials share PopupScreen. Opening one while the other is shown overwrites the
     /// reference, and the later Unload call destroys only the newer one.
     /// </summary>
-    public void LoadPopup(string title, string message, string yes, string no, GenPop.Type type, GenPop.GenPopCallback callback, bool addPraise = false)
+    public void LoadPopup(string title, string message, string yes, string no, GenPop.Type type, GenPop.GenPopCallback callback = null, bool addPraise = false)
     {
         GameObject parent = PopupPanel.gameObject;
         PopupPrefab = (GameObject)Resources.Load("UI/Prefabs/GenPop", typeof(GameObject));

@@ -1,0 +1,40 @@
+using UnityEngine;
+
+/// <summary>
+/// Store row of a warpstone pack (consumable): its name, how much it gives, the bonus shards, and
+/// its promo and badge.
+/// </summary>
+public class StoreCurrencyItem : MonoBehaviour
+{
+    public UILabel oName;
+    public UILabel oQuantity;
+    public UILabel oShards;
+    public UILabel oPromo;
+    public UILabel oBadge;
+
+    public void SetInfo(string key, string identifier, int quantity, int shards, string promo, string badge)
+    {
+        oName.text = Localization.Get(key);
+        oQuantity.text = quantity.ToString();
+
+        // Shards are a bonus, shown only when the pack gives some.
+        oShards.gameObject.SetActive(shards > 0);
+        oShards.text = "+" + shards;
+
+        SetOptionalText(oPromo, promo);
+        SetOptionalText(oBadge, badge);
+    }
+
+    // A product without this text hides its label.
+    private void SetOptionalText(UILabel label, string key)
+    {
+        bool shown = !string.IsNullOrEmpty(key);
+
+        label.gameObject.SetActive(shown);
+
+        if (shown)
+        {
+            label.text = Localization.Get(key);
+        }
+    }
+}

@@ -1,0 +1,45 @@
+using UnityEngine;
+
+/// <summary>
+/// Store row of an army (a DLC bought once): its name, preview, promo and badge, what it brings,
+/// and whether it is free.
+/// </summary>
+public class StoreItem : MonoBehaviour
+{
+    public UILabel oName;
+    public UISprite oPreview;
+    public UILabel oPromo;
+    public UILabel oBadge;
+    public UILabel oWarlords;
+    public UILabel oEnvironments;
+    public UILabel oThings;
+    public GameObject oFree;
+
+    public void SetInfo(string key, string identifier, string preview, string promo, string badge, int numWarlords, int numEnvironments, int numThings, bool free)
+    {
+        oName.text = Localization.Get(key);
+        oPreview.spriteName = preview;
+
+        SetOptionalText(oPromo, promo);
+        SetOptionalText(oBadge, badge);
+
+        oWarlords.text = numWarlords.ToString();
+        oEnvironments.text = numEnvironments.ToString();
+        oThings.text = numThings.ToString();
+
+        oFree.SetActive(free);
+    }
+
+    // A product without this text hides its label.
+    private void SetOptionalText(UILabel label, string key)
+    {
+        bool shown = !string.IsNullOrEmpty(key);
+
+        label.gameObject.SetActive(shown);
+
+        if (shown)
+        {
+            label.text = Localization.Get(key);
+        }
+    }
+}

@@ -1,0 +1,39 @@
+using UnityEngine;
+
+/// <summary>
+/// One button of the bestiary list: shows a thing's name and, when chosen, asks its screen to show
+/// that thing and checks itself.
+/// </summary>
+public class ThingItem : MonoBehaviour
+{
+    public UILabel oName;
+    public GameObject oCheckmark;
+
+    private ScreenThings _screen;
+    private int _buttonIndex;
+    private int _definitionIndex;
+
+    public void SetInfo(string name, ScreenThings screen, UITable table, int buttonIndex, int definitionIndex)
+    {
+        oName.text = name;
+
+        _screen = screen;
+        _buttonIndex = buttonIndex;
+        _definitionIndex = definitionIndex;
+
+        UnselectThing();
+    }
+
+    public void UnselectThing()
+    {
+        oCheckmark.SetActive(false);
+    }
+
+    // SetThing clears every checkmark first, so this one is set after it.
+    private void ActionSelect()
+    {
+        _screen.SetThing(_buttonIndex, _definitionIndex);
+
+        oCheckmark.SetActive(true);
+    }
+}
