@@ -33,7 +33,7 @@ public class LevelTests
         Click("Missions");
         Wait(2f);
         GameState.GetInstance().SetMissionForRegion(Regions.Id.EMPIRE, mission, 0);
-        GameObject.Find("EMPIRE").transform.Find("Button").gameObject.SendMessage("OnClick");
+        Click("EMPIRE");
         Click("Play");
         for (int i = 0; i < 300 && Game.currentState != GameLogic.State.WaitingForGo; i++) Engine.Tick();
     }
