@@ -82,10 +82,14 @@ public static class Program
                 Engine.SendToAll("OnApplicationPause", arg == "1");
                 break;
             case "state":
-                // What a player would see: the texts shown and the buttons to click.
+                // What a player would see: the texts shown, the checkmarks and the buttons to click.
                 foreach (UILabel label in UnityEngine.Object.FindObjectsOfType<UILabel>())
                 {
                     if (!string.IsNullOrEmpty(label.text)) Console.WriteLine("  text " + label.name + ": " + label.text);
+                }
+                foreach (Checkmark mark in UnityEngine.Object.FindObjectsOfType<Checkmark>())
+                {
+                    Console.WriteLine("  check " + mark.transform.parent.name + (mark.oCross.activeSelf ? ": off" : ": on"));
                 }
                 foreach (ButtonPopup button in UnityEngine.Object.FindObjectsOfType<ButtonPopup>())
                 {

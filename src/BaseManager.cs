@@ -12,7 +12,6 @@ public class BaseManager : MonoBehaviour
     public virtual void BeginInitialization()
     {
         _processing = true;
-        _complete = false;
     }
 
     protected void ReadyToComplete()

@@ -304,7 +304,6 @@ public class GameLogic: FiniteStateMachine<GameLogic.State>
         {
             _progress.progress++;
             // Shows the banner at once, without a progress bar.
-            _showMission = true;
             UpdateMission(false);
         }
     }

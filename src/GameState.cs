@@ -144,7 +144,7 @@ public class GameState : BaseManager
 
     public bool HasDLC( string dlc )
     {
-        return _gameStateData.DLC != null && _gameStateData.DLC.Contains( dlc.ToUpper() );
+        return _gameStateData.DLC.Contains( dlc.ToUpper() );
     }
 
     public bool HasUnprocessedDLC( string dlc )

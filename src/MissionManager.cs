@@ -69,18 +69,12 @@ public class MissionManager : BaseManager
 
     /// <summary>
     /// The next mission after the region's current one (wrapping round) that suits the faction of
-    /// the region's warlord; DevOnly missions are never chosen.
+    /// the region's warlord, set when the region is unlocked; DevOnly missions are never chosen.
     /// </summary>
     public int ChooseNewMission(Regions.Id region)
     {
         int current = GameState.GetInstance().GetMissionForRegion(region);
         string warlord = GameState.GetInstance().GetRegionWarlord(region);
-
-        if (warlord == null)
-        {
-            warlord = MapManager.GetInstance().GetStarterWarlord(region);
-        }
-
         string faction = MapManager.GetInstance().GetWarlordInfo(warlord).Faction;
         int first = -1;
 

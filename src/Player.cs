@@ -1,9 +1,9 @@
 using UnityEngine;
 
 /// <summary>
-/// The doomwheel. While input is allowed and it lives, it rolls along x at its current velocity,
-/// which rises from MinVelocity toward MaxVelocity by Acceleration per second; Reset brings it back
-/// to life at MinVelocity.
+/// The doomwheel. While input is allowed, it rolls along x at its current velocity, which rises
+/// from MinVelocity toward MaxVelocity by Acceleration per second; Reset brings it back to
+/// MinVelocity. Dying is done by parts of the game not shipped here, so IsDead stays false.
 /// </summary>
 public class Player : MonoBehaviour
 {
@@ -19,9 +19,8 @@ public class Player : MonoBehaviour
     public bool allowInput;
 
     private float _velocity;
-    private bool _dead;
 
-    public bool IsDead { get { return _dead; } }
+    public bool IsDead { get { return false; } }
 
     public static Player GetInstance()
     {
@@ -40,7 +39,7 @@ public class Player : MonoBehaviour
 
     void Update()
     {
-        if ( !allowInput || _dead ) return;
+        if ( !allowInput ) return;
 
         _velocity = Mathf.Clamp(_velocity + Acceleration * Time.deltaTime, MinVelocity, MaxVelocity);
 
@@ -51,17 +50,7 @@ public class Player : MonoBehaviour
 
     public void Reset()
     {
-        _dead = false;
         _velocity = MinVelocity;
-    }
-
-    /// <summary>
-    /// Stops the wheel for good until the next Reset.
-    /// </summary>
-    public void Kill()
-    {
-        _dead = true;
-        allowInput = false;
     }
 
     public float GetCurrentVelocity()

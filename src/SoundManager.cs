@@ -16,7 +16,6 @@ public static class SoundManager
     private const string SfxVolumeKey = "SfxVolume";
 
     private static MusicType _music = MusicType.FRONTEND;
-    private static bool _playing = false;
 
     public static void SetMusic(MusicType type)
     {
@@ -25,13 +24,11 @@ public static class SoundManager
 
     public static void PlayMusic()
     {
-        _playing = true;
         DebugLog("Music " + _music + " plays at volume " + GetMusicVolume());
     }
 
     public static void StopMusic()
     {
-        _playing = false;
         DebugLog("Music stops");
     }
 

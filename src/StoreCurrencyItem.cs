@@ -21,20 +21,7 @@ public class StoreCurrencyItem : MonoBehaviour
         oShards.gameObject.SetActive(shards > 0);
         oShards.text = "+" + shards;
 
-        SetOptionalText(oPromo, promo);
-        SetOptionalText(oBadge, badge);
-    }
-
-    // A product without this text hides its label.
-    private void SetOptionalText(UILabel label, string key)
-    {
-        bool shown = !string.IsNullOrEmpty(key);
-
-        label.gameObject.SetActive(shown);
-
-        if (shown)
-        {
-            label.text = Localization.Get(key);
-        }
+        StoreItem.SetOptionalText(oPromo, promo);
+        StoreItem.SetOptionalText(oBadge, badge);
     }
 }

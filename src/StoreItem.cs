@@ -30,8 +30,8 @@ public class StoreItem : MonoBehaviour
         oFree.SetActive(free);
     }
 
-    // A product without this text hides its label.
-    private void SetOptionalText(UILabel label, string key)
+    // A product without this text hides its label; the currency row uses it too.
+    public static void SetOptionalText(UILabel label, string key)
     {
         bool shown = !string.IsNullOrEmpty(key);
 

@@ -16,6 +16,8 @@ public class ThingItem : MonoBehaviour
     public void SetInfo(string name, ScreenThings screen, UITable table, int buttonIndex, int definitionIndex)
     {
         oName.text = name;
+        // Its own name, e.g. "Thing 2" for the second button, so the host can click it by name.
+        gameObject.name = "Thing " + (buttonIndex + 1);
 
         _screen = screen;
         _buttonIndex = buttonIndex;

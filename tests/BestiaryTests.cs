@@ -4,63 +4,34 @@ using System.IO.Compression;
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static MapTests;
 using State = UIController.State;
 
 // The bestiary menu, its list of things and the store, driven through the example's scene.
 public class BestiaryTests
 {
-    static void Wait(float seconds)
-    {
-        for (float t = 0f; t < seconds; t += 1f / 30f) Engine.Tick(1f / 30f);
-    }
-
     // Clicks, then waits for the fades out and in.
     static void Go(string name)
     {
-        GameObject.Find(name).SendMessage("OnClick");
+        Click(name);
         Wait(2f);
     }
 
-    static void ToMainMenu()
-    {
-        MainScene.Build();
-        Wait(5f);
-        Engine.Press("Submit");
-        Wait(1.2f);
-    }
+    static ScreenThings Things => GameObject.Find("Things(Clone)").GetComponent<ScreenThings>();
 
-    static void Zip(string path, params string[] entries)
-    {
-        using (ZipArchive zip = ZipFile.Open(path, ZipArchiveMode.Create))
-        {
-            for (int i = 0; i < entries.Length; i += 2) using (StreamWriter w = new StreamWriter(zip.CreateEntry(entries[i]).Open())) w.Write(entries[i + 1]);
-        }
-    }
+    static string Shown() => Things.oThingName.text + "|" + Things.oActualName.text + "|" + Things.oNumKilled.text;
 
-    static ScreenThings Things { get { return GameObject.Find("Things(Clone)").GetComponent<ScreenThings>(); } }
-
-    static ThingItem[] Items { get { return Things.oTable.GetComponentsInChildren<ThingItem>(); } }
-
-    static string Shown()
-    {
-        ScreenThings s = Things;
-        return s.oThingName.text + "|" + s.oActualName.text + "|" + s.oNumKilled.text;
-    }
-
-    static string[] Models()
-    {
-        return Things.oDisplayBase.GetComponentsInChildren<Transform>().Skip(1).Select(t => t.name).ToArray();
-    }
+    static string[] Models() => Things.oDisplayBase.GetComponentsInChildren<Transform>().Skip(1).Select(t => t.name).ToArray();
 
     [Fact]
     public void MenuHidesFiveCategoriesPointsToSkavenWhenDueAndOpensTheChosenOne()
     {
         TestEnv.Fresh();
         ToMainMenu();
-        GameState.GetInstance().TutorialStep = 3;
+        Save.TutorialStep = 3;
         Go("Collection");
 
-        Assert.Equal(State.InThingsMenu, UIController.GetInstance().currentState);
+        Assert.Equal(State.InThingsMenu, UI.currentState);
         Assert.All(new[] { "Human", "Elf", "Chaos", "Big", "Scaly" }, b => Assert.Null(GameObject.Find(b)));
         Assert.All(new[] { "Skaven", "Dwarf", "Green", "Dead" }, b => Assert.NotNull(GameObject.Find(b)));
         Vector3 hand = GameObject.Find("Tutorial Hand").transform.position;
@@ -69,29 +40,45 @@ public class BestiaryTests
         Assert.Equal(skaven.y, hand.y, 3);
 
         Go("Green");
-        Assert.Equal(State.InThings, UIController.GetInstance().currentState);
-        Assert.Equal(2, Items.Length);
+        Assert.Equal(State.InThings, UI.currentState);
+        Assert.Equal(2, Things.oTable.GetComponentsInChildren<ThingItem>().Length);
         Assert.Null(GameObject.Find("Tutorial Hand"));
     }
 
+    // The zombie sits in a zip bundle in the download cache and names its two spawner prefabs by
+    // inactive stand-ins of its own, which the bundle replaces.
     [Fact]
-    public void ListShowsKillsSwapsModelsAndTurnsByDrag()
+    public void ListShowsKillsSwapsModelsTurnsByDragAndLoadsBundledThings()
     {
         TestEnv.Fresh();
+        using (ZipArchive zip = ZipFile.Open(Path.Combine(Application.persistentDataPath, "things"), ZipArchiveMode.Create))
+        {
+            string[] entries = {
+                "zombie", "{\"name\": \"zombie\", \"components\": [{\"type\": \"ThingTracker\", \"OrthoSize\": 1.5}, {\"type\": \"ObjectSpawn\", " +
+                    "\"Spawners\": [{\"oPrefab\": \"/zombie_arm\"}, {\"oPrefab\": \"/zombie_head\"}]}], " +
+                    "\"children\": [{\"name\": \"zombie_arm\", \"active\": false}, {\"name\": \"zombie_head\", \"active\": false}]}",
+                "zombie_arm", "{\"name\": \"zombie_arm\", \"children\": [{\"name\": \"Bundled arm\"}]}",
+                "zombie_head", "{\"name\": \"zombie_head\", \"children\": [{\"name\": \"Bundled head\"}]}" };
+            for (int i = 0; i < entries.Length; i += 2)
+            {
+                using (StreamWriter w = new StreamWriter(zip.CreateEntry(entries[i] + ".prefab").Open())) w.Write(entries[i + 1]);
+            }
+        }
+        File.WriteAllText(Path.Combine(Application.persistentDataPath, "_version.txt"), "name: things\n");
         ToMainMenu();
-        GameState.GetInstance().RecordKills(new Dictionary<string, int> { { "ratgrunt", 1 }, { "ratbrute", 3 } });
+        Save.RecordKills(new Dictionary<string, int> { { "ratgrunt", 1 }, { "ratbrute", 3 }, { "zombie", 2 } });
         Go("Collection");
         Go("Skaven");
 
-        Assert.Equal(new[] { "Rat Grunt", "Rat Brute" }, Items.Select(i => i.oName.text));
+        ThingItem[] items = Things.oTable.GetComponentsInChildren<ThingItem>();
+        Assert.Equal(new[] { "Rat Grunt", "Rat Brute" }, items.Select(i => i.oName.text));
         Assert.Equal("Rat Grunt|( Clan rat )|1 kill", Shown());
-        Assert.True(Items[0].oCheckmark.activeSelf);
         Assert.Equal(new[] { "ratgrunt(Clone)" }, Models());
 
-        Items[1].SendMessage("OnClick");
+        Click("Thing 2");
         Engine.Tick();
         Assert.Equal("Rat Brute|( Armoured rat )|3 kills", Shown());
-        Assert.Equal(new[] { false, true }, Items.Select(i => i.oCheckmark.activeSelf));
+        Assert.Equal(new[] { false, true }, items.Select(i => i.oCheckmark.activeSelf));
         Assert.Equal(new[] { "ratbrute(Clone)", "ratbrute_club(Clone)", "ratbrute_shield(Clone)" }, Models());
         Assert.Equal(Color.white, Shader.GetGlobalColor("_EnvironmentColor"));
 
@@ -103,14 +90,18 @@ public class BestiaryTests
         Assert.Equal(280f, Things.oDisplayBase.transform.localEulerAngles.y, 2);
 
         Go("Back");
-        Go("Dwarf");
-        Assert.Equal(new[] { "??????", "??????" }, Items.Select(i => i.oName.text));
+        Go("Dead");
         Assert.Equal("??????|(???)|???", Shown());
         Assert.Equal(Color.black, Shader.GetGlobalColor("_EnvironmentColor"));
+        Click("Thing 2");
+        Wait(0.5f);
+        Assert.Equal("Zombie|( Walking corpse )|2 kills", Shown());
+        Assert.Equal(1.5f, Things.oOrthoCamera.orthographicSize);
+        Transform zombie = Things.oDisplayBase.transform.Find("zombie(Clone)");
+        Assert.NotNull(zombie.Find("zombie_arm(Clone)/Bundled arm"));
+        Assert.NotNull(zombie.Find("zombie_head(Clone)/Bundled head"));
     }
 
-    // Blocked: the first commit's GameState.HasDLC answers true for every product, so the store
-    // counts all as owned and lists none. Passes once HasDLC reads the owned list.
     [Fact]
     public void StoreListsProductsNotOwnedInTheirRowTypes()
     {
@@ -120,58 +111,15 @@ public class BestiaryTests
 
         GameObject store = GameObject.Find("Store(Clone)");
         StoreItem army = Assert.Single(store.GetComponentsInChildren<StoreItem>());
-        Assert.Equal("1", army.oWarlords.text);
+        Assert.Equal("Sand Kings pack|1|New", army.oName.text + "|" + army.oWarlords.text + "|" + army.oBadge.text);
         Assert.False(army.oPromo.gameObject.activeSelf);
         StoreCurrencyItem[] packs = store.GetComponentsInChildren<StoreCurrencyItem>();
         Assert.Equal(new[] { "500", "2000" }, packs.Select(p => p.oQuantity.text));
         Assert.Equal(new[] { false, true }, packs.Select(p => p.oShards.gameObject.activeSelf));
 
-        GameState.GetInstance().AddDLC("DLC_SANDKINGS");
+        Save.AddDLC("DLC_SANDKINGS");
         Go("Back");
         Go("Store");
         Assert.Empty(GameObject.Find("Store(Clone)").GetComponentsInChildren<StoreItem>());
-    }
-
-    // A bundled thing comes from its zip in the download cache, and so do its two spawner prefabs
-    // (the zombie names them by inactive stand-ins of its own).
-    [Fact]
-    public void BundledThingAndItsSpawnerPrefabsLoadFromItsBundle()
-    {
-        TestEnv.Fresh();
-        Zip(Path.Combine(Application.persistentDataPath, "things"),
-            "zombie.prefab", "{\"name\": \"zombie\", \"components\": [{\"type\": \"ThingTracker\", \"OrthoSize\": 1.5}, {\"type\": \"ObjectSpawn\", " +
-                "\"Spawners\": [{\"oPrefab\": \"/zombie_arm\"}, {\"oPrefab\": \"/zombie_head\"}]}], " +
-                "\"children\": [{\"name\": \"zombie_arm\", \"active\": false}, {\"name\": \"zombie_head\", \"active\": false}]}",
-            "zombie_arm.prefab", "{\"name\": \"zombie_arm\", \"children\": [{\"name\": \"Bundled arm\"}]}",
-            "zombie_head.prefab", "{\"name\": \"zombie_head\", \"children\": [{\"name\": \"Bundled head\"}]}");
-        File.WriteAllText(Path.Combine(Application.persistentDataPath, "_version.txt"), "name: things\n");
-        ToMainMenu();
-        GameState.GetInstance().RecordKills(new Dictionary<string, int> { { "zombie", 2 } });
-        Go("Collection");
-        Go("Dead");
-
-        Items[1].SendMessage("OnClick");
-        Wait(0.5f);
-        Assert.Equal("Zombie|( Walking corpse )|2 kills", Shown());
-        Assert.Equal(1.5f, Things.oOrthoCamera.orthographicSize);
-        Transform zombie = Things.oDisplayBase.transform.Find("zombie(Clone)");
-        Assert.NotNull(zombie.Find("zombie_arm(Clone)/Bundled arm"));
-        Assert.NotNull(zombie.Find("zombie_head(Clone)/Bundled head"));
-    }
-
-    // Once the Skaven are visited the list points back out, but only after four seconds.
-    [Fact]
-    public void ExitPointerComesFourSecondsAfterTheVisit()
-    {
-        TestEnv.Fresh();
-        ToMainMenu();
-        GameState.GetInstance().TutorialStep = 3;
-        Go("Collection");
-        Go("Skaven");
-
-        Assert.True(TutorialManager.GetInstance().PointToExitThings());
-        Assert.Null(GameObject.Find("Tutorial Hand"));
-        Wait(2.5f);
-        Assert.NotNull(GameObject.Find("Tutorial Hand"));
     }
 }

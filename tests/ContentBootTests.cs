@@ -9,8 +9,7 @@ using State = UIController.State;
 // under a temporary S3_ROOT (settings file, manifest, bundles, translations).
 public class ContentBootTests
 {
-    const string Md5A = "0123456789abcdef0123456789abcdef";
-    const string Md5B = "fedcba9876543210fedcba9876543210";
+    const string Md5A = ContentTests.Md5A, Md5B = ContentTests.Md5B;
 
     static string Bucket { get { return Path.Combine(Environment.GetEnvironmentVariable("S3_ROOT"), "doomwheel"); } }
     static string Cache(string file) { return Path.Combine(Application.persistentDataPath, file); }
@@ -96,19 +95,9 @@ public class ContentBootTests
         Put("1.0/android/android.manifest", "name: ui_" + Md5B + "\n");
         File.WriteAllText(Cache("_version.txt"), "name: ui_" + Md5A + "\n");
         File.WriteAllText(Cache("ui_" + Md5A), "old");
-        TextWriter oldOut = Console.Out;
-        StringWriter log = new StringWriter();
-        Console.SetOut(log);
-        try
-        {
-            Boot();
-        }
-        finally
-        {
-            Console.SetOut(oldOut);
-        }
+        string log = ContentTests.Logged(Boot);
 
-        Assert.Equal(4, log.ToString().Split('\n').Count(l => l.Contains("unable to download: ui_" + Md5B)));
+        Assert.Equal(4, log.Split('\n').Count(l => l.Contains("unable to download: ui_" + Md5B)));
         Assert.Equal(1, GameObject.Find("CDN").GetComponent<DownloadManager>().NumberOfFailedDownloads);
         Assert.Equal("old", File.ReadAllText(Cache("ui_" + Md5A)));
         Assert.Equal(new[] { "name: ui_" + Md5A }, File.ReadAllLines(Cache("_version.txt")));

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
-using System.Text;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -10,12 +9,23 @@ using Xunit;
 // Content jobs that need no UIController: asset bundles from the cache, and the bundle editor's S3 uploads.
 public class ContentTests
 {
-    const string Md5A = "0123456789abcdef0123456789abcdef";
-    const string Md5B = "fedcba9876543210fedcba9876543210";
+    internal const string Md5A = "0123456789abcdef0123456789abcdef";
+    internal const string Md5B = "fedcba9876543210fedcba9876543210";
 
     internal static void Ticks(int n = 10)
     {
         for (int i = 0; i < n; i++) Engine.Tick();
+    }
+
+    // What the engine logs (standard output) while the action runs.
+    internal static string Logged(Action action)
+    {
+        TextWriter oldOut = Console.Out;
+        StringWriter log = new StringWriter();
+        Console.SetOut(log);
+        try { action(); }
+        finally { Console.SetOut(oldOut); }
+        return log.ToString();
     }
 
     // A zip bundle in the download cache: entries given as name, content pairs.
@@ -119,8 +129,6 @@ public class ContentTests
         string work = Path.GetDirectoryName(Application.persistentDataPath);
         string bucket = Path.Combine(Environment.GetEnvironmentVariable("S3_ROOT"), "doomwheel");
         string oldDir = Directory.GetCurrentDirectory();
-        TextWriter oldOut = Console.Out;
-        StringWriter log = new StringWriter();
         try
         {
             Directory.SetCurrentDirectory(work);
@@ -143,15 +151,9 @@ public class ContentTests
             Assert.Equal("name: ui.unity3d", File.ReadAllText(Path.Combine(bucket, "1.0/android/android.manifest")));
             Assert.Equal("+1.1.2", File.ReadAllText(Path.Combine(bucket, "android.txt")));
 
-            Console.SetOut(log);
-            editor.DownloadVersionAndroid();
-            editor.DownloadManifestAndroid();
-            Ticks(3);
-            Console.SetOut(oldOut);
-            Assert.Contains("Get successful for android.txt", log.ToString());
-            Assert.Contains("+1.1.2", log.ToString());
-            Assert.Contains("Get successful for 1.0/android/android.manifest", log.ToString());
-            Assert.Contains("name: ui.unity3d", log.ToString());
+            string log = Logged(() => { editor.DownloadVersionAndroid(); editor.DownloadManifestAndroid(); Ticks(3); });
+            Assert.Contains("Get successful for android.txt\n[Log] +1.1.2", log);
+            Assert.Contains("Get successful for 1.0/android/android.manifest\n[Log] name: ui.unity3d", log);
 
             UnityEngine.Object.Destroy(editor.gameObject);
             Engine.Tick();
@@ -162,7 +164,6 @@ public class ContentTests
         }
         finally
         {
-            Console.SetOut(oldOut);
             Directory.SetCurrentDirectory(oldDir);
         }
     }

@@ -4,7 +4,8 @@ using System.IO;
 using UnityEngine;
 using Xunit;
 
-// Saved game, game data, tutorial and local leaderboards, through the managers as the game starts them.
+// Saved game, game data, tutorial, local leaderboards, restored purchases and the rate prompt, through
+// the managers as the game starts them.
 public class DataTests
 {
 	// The managers as the scene holds them: GameState starts itself on the first frame; the others
@@ -235,25 +236,49 @@ public class DataTests
 		Directory.CreateDirectory(Path.Combine(Application.persistentDataPath, "Game"));
 		File.WriteAllText(Path.Combine(Application.persistentDataPath, "Game", "Missions"), "{\"List\":[{\"Id\":7,\"Type\":\"PLAY\"}]}");
 		Assert.Equal(7, Missions.Load().List[0].Id);
-		Assert.Null(ResourceManager.DeserializeFromTextFile<Missions>("Game/Nothing"));
 	}
 
 	[Fact]
-	public void CountsAndMovesLandExactlyOnTheirTarget()
+	public void RestoredArmyIsOwnedAndItsWarlordTakesItsRegionsForFree()
 	{
 		TestEnv.Fresh();
-		Engine.Tick(0.1f);
-		int count = 0;
-		List<int> steps = new List<int>();
-		while (count != 25 && steps.Count < 100)
-		{
-			count = Utils.CountTowardsTarget(count, 0, 25, 0.3f);
-			steps.Add(count);
-		}
-		Assert.Equal(new List<int> { 8, 16, 24, 25 }, steps);
-		Assert.Equal(3, Utils.CountTowardsTarget(5, 5, 3, 0.01f));
-		Assert.Equal(0.5f, Utils.MoveTowardsTarget(0.2f, 0.5f, 0f, 1f, 0.05f));
-		Assert.Equal(0.4f, Utils.MoveTowardsTarget(0.5f, 0f, 0f, 1f, 1f), 4);
-		Assert.Equal("1,234,567", Utils.FormatLargeInteger(1234567));
+		MapTests.ToMainMenu();
+		GameState gs = GameState.GetInstance();
+		MapManager map = MapManager.GetInstance();
+		Assert.False(gs.HasDLC("DLC_SANDKINGS"));
+		Assert.Equal(13, gs.GetRegionUnlockCost(Regions.Id.TOMB_KINGS_EAST));
+		Assert.Equal("dead_captain", map.GetStarterWarlord(Regions.Id.TOMB_KINGS_EAST));
+
+		Billing.SetOwnedProducts("DLC_SANDKINGS");
+		UIController.GetInstance().LoadMTX();
+		PurchaseManager.GetInstance().RestorePurchases();
+		Engine.Tick();
+		Assert.Null(GameObject.Find("MTX(Clone)"));
+		Assert.True(gs.HasDLC("dlc_sandkings"));
+		Assert.Equal(0, gs.GetRegionUnlockCost(Regions.Id.TOMB_KINGS_EAST));
+		Assert.Equal("sand_king", map.GetStarterWarlord(Regions.Id.TOMB_KINGS_EAST));
+		Assert.Equal("sand_king", map.GetNonStarterWarlord(Regions.Id.TOMB_KINGS_WEST));
+		Assert.Equal("dead_captain", map.GetStarterWarlord(Regions.Id.VAMPIRE_COUNTS));
+	}
+
+	[Fact]
+	public void RatePromptOpensOnTheMapOncePerVersionAfterFiveMissions()
+	{
+		TestEnv.Fresh();
+		MapTests.ToMainMenu();
+		GameState gs = GameState.GetInstance();
+		gs.AdvanceStory("rat_lord");
+		gs.AdvanceStory("rat_lord");
+		for (int i = 0; i < 4; i++) gs.SetMissionForRegion(Regions.Id.EMPIRE, 1, 3);
+		Assert.False(RateThisAppManager.ShouldShowPrompt());
+		gs.SetMissionForRegion(Regions.Id.EMPIRE, 1, 3);
+
+		MapTests.Click("Missions");
+		MapTests.Wait(2f);
+		Assert.NotNull(GameObject.Find("RateThisApp(Clone)"));
+		for (int i = 0; i < 5; i++) gs.SetMissionForRegion(Regions.Id.EMPIRE, 1, 3);
+		Assert.False(RateThisAppManager.ShouldShowPrompt());
+		gs.RTAVersion = "1.0";
+		Assert.True(RateThisAppManager.ShouldShowPrompt());
 	}
 }

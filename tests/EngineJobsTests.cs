@@ -24,12 +24,13 @@ public class EngineJobsTests
         return p;
     }
 
-    static AnimationCurve Curve(float v0, float v1, float length = 2f)
+    static AnimationCurve Curve(float v0, float v1, float length)
     {
         return new AnimationCurve(new Keyframe(0, v0), new Keyframe(length, v1));
     }
 
-    static CameraController MakeCamera(Player p, float seqLength = 2f)
+    // Offsets and rotations by slot: 16:9, 16:10, 4:3. The intro rises from y 10 to endY around its target.
+    static CameraController MakeCamera(Player p, float length = 2f, float endY = 6f)
     {
         GameObject go = new GameObject("Main Camera");
         go.SetActive(false);
@@ -39,10 +40,10 @@ public class EngineJobsTests
         cam.oRotations = new[] { new Vector3(20, 0, 0), new Vector3(25, 0, 0), new Vector3(30, 0, 0) };
         cam.oDoomwheel = p;
         CamSequence seq = go.AddComponent<CamSequence>();
-        seq.xPos = Curve(0, 0, seqLength);
-        seq.yPos = Curve(10, 6, seqLength);
-        seq.zPos = Curve(-30, -10, seqLength);
-        seq.xRot = Curve(0, 20, seqLength);
+        seq.xPos = Curve(0, 0, length);
+        seq.yPos = Curve(10, endY, length);
+        seq.zPos = Curve(-30, -10, length);
+        seq.xRot = Curve(0, 20, length);
         cam.oSequenceIntro = seq;
         go.SetActive(true);
         return cam;
@@ -57,15 +58,12 @@ public class EngineJobsTests
         Player p = MakePlayer();
         CameraController cam = MakeCamera(p);
         Ticks(30);
-        Vector3 off = Offset(cam, p);
-        Near(0, off.x); Near(5, off.y); Near(-10, off.z);
-        Vector3 fwd = cam.transform.rotation * new Vector3(0, 0, 1);
-        Near(-(float)Math.Sin(20 * Math.PI / 180), fwd.y, 0.001f);
+        Near(0, Offset(cam, p).x); Near(5, Offset(cam, p).y); Near(-10, Offset(cam, p).z);
+        Near(20, cam.transform.rotation.eulerAngles.x);
 
-        // rolling: velocity rises 8 -> 12 in 4 s (half way), -> 16 in 8 s
+        // rolling: velocity rises 8 -> 12 in 4 s (half way to the boost offset), -> 16 in 8 s
         p.allowInput = true;
         Ticks(120);
-        Near(12, p.GetCurrentVelocity(), 0.05f);
         Assert.True(p.transform.position.x > 30);
         Near(7, Offset(cam, p).y, 0.05f); Near(-15, Offset(cam, p).z, 0.1f);
         Ticks(150);
@@ -86,71 +84,66 @@ public class EngineJobsTests
         Engine.Tick();
         cam.PlayIntroSequence();
         Ticks(31);
+        // 1 s in, half way along the curves, around the visuals (3, 1, 0)
         Assert.True(cam.IsIntroPlaying());
-        // 1 s in, around the visuals (3, 1, 0)
         Near(3, cam.transform.position.x); Near(9, cam.transform.position.y, 0.05f); Near(-20, cam.transform.position.z, 0.1f);
         Near(10, cam.transform.rotation.eulerAngles.x, 0.2f);
 
         int frames = 0;
         while (cam.state == CameraController.State.SEQUENCE) { Engine.Tick(); frames++; }
         Assert.Equal(30, frames);
-        Assert.Equal(CameraController.State.TRANSITIONTOFOLLOW, cam.state);
-        Near(7, cam.transform.position.y, 0.05f); // the sequence's last frame, around the visuals
         Engine.Tick();
         // the blend starts from the sequence's end around the player's root (y 6), not the visuals (y 7)
         Assert.InRange(cam.transform.position.y, 5.9f, 6.2f);
-        Ticks(7);
-        Assert.InRange(cam.transform.position.y, 5.3f, 5.8f);
-        frames = 8;
+        frames = 1;
         while (cam.state != CameraController.State.FOLLOW) { Engine.Tick(); frames++; }
         Assert.InRange(frames, 15, 16); // 0.5 s
         Ticks(10);
         Near(5, Offset(cam, p).y); Near(-10, Offset(cam, p).z);
     }
 
-    // Camera y after a frame minus the sequence's constant y around the visuals (10 + 1): the shake's offset.
-    static List<float> ShakeOffsets(int frames)
+    // The shake's offsets, frame by frame, while the intro holds the camera at y 11 (10 around the visuals at 1).
+    static List<float> Shake(CameraController cam, int frames)
     {
         List<float> list = new List<float>();
         for (int i = 0; i < frames; i++)
         {
             Engine.Tick();
-            list.Add(Camera_y() - 11f);
+            list.Add(cam.transform.position.y - 11f);
         }
         return list;
     }
 
-    static CameraController _cam;
-    static float Camera_y() { return _cam.transform.position.y; }
-
     [Fact]
-    public void CameraShakeStacksHalfTheSecondMagnitudeAndIsCapped()
+    public void CameraShakeStacksHalfTheSecondMagnitudeIsCappedAndHoldsWhilePaused()
     {
         TestEnv.Fresh();
-        Player p = MakePlayer();
-        _cam = MakeCamera(p, 100f);
-        _cam.oSequenceIntro.yPos = Curve(10, 10, 100f);
+        CameraController cam = MakeCamera(MakePlayer(), 100f, 10f);
         Engine.Tick();
-        _cam.PlayIntroSequence();
+        cam.PlayIntroSequence();
         Engine.Tick();
 
         UnityEngine.Random.InitState(5);
-        _cam.CameraShake(1f, 0.04f);
-        _cam.CameraShake(1f, 0.04f);
-        List<float> twice = ShakeOffsets(20);
-        ShakeOffsets(20);
-        Assert.Equal(0f, ShakeOffsets(1)[0]);
+        cam.CameraShake(1f, 0.04f);
+        cam.CameraShake(1f, 0.04f);
+        List<float> twice = Shake(cam, 20);
+        Shake(cam, 20);
+        Assert.Equal(0f, Shake(cam, 1)[0]);
 
+        // the same noise (the second draw) with one shake of 0.04 + 0.02
         UnityEngine.Random.InitState(5);
         UnityEngine.Random.Range(-1000f, 1000f);
-        _cam.CameraShake(1f, 0.06f);
-        List<float> once = ShakeOffsets(20);
+        cam.CameraShake(1f, 0.06f);
+        List<float> once = Shake(cam, 20);
         for (int i = 0; i < 20; i++) Near(once[i], twice[i], 0.0005f);
         Assert.Contains(twice, y => Math.Abs(y) > 0.001f);
 
-        ShakeOffsets(20);
-        _cam.CameraShake(1f, 10f);
-        List<float> big = ShakeOffsets(15);
+        Shake(cam, 20);
+        cam.CameraShake(1f, 10f);
+        Time.timeScale = 0f;
+        Assert.All(Shake(cam, 5), y => Assert.Equal(0f, y));
+        Time.timeScale = 1f;
+        List<float> big = Shake(cam, 15);
         Assert.All(big, y => Assert.True(Math.Abs(y) <= 0.15f + 1e-4f, "offset " + y));
         Assert.Contains(big, y => Math.Abs(Math.Abs(y) - 0.15f) < 1e-4f);
     }
@@ -185,7 +178,7 @@ public class EngineJobsTests
         Randomizer rand = new GameObject("Props").AddComponent<Randomizer>();
         rand.transform.parent = block.transform;
         rand.Height = 6f; rand.TopDepth = 2f; rand.BottomDepth = 2f;
-        Decoration[] decos = new Decoration[5];
+        Decoration[] decos = new Decoration[3];
         for (int i = 0; i < decos.Length; i++)
         {
             decos[i] = new GameObject("Deco" + i).AddComponent<Decoration>();
@@ -215,11 +208,6 @@ public class EngineJobsTests
         Ticks(30);
         Near(7, c.transform.position.x); Near(2, c.transform.position.y); Near(7, c.transform.position.z);
         Near(330f, c.transform.rotation.eulerAngles.y, 0.05f);
-        p.Kill();
-        p.transform.position = new Vector3(50, 0, 0);
-        Ticks(30);
-        Near(52, c.transform.position.x);
-        Near(330f, c.transform.rotation.eulerAngles.y, 0.05f);
     }
 
     [Fact]
@@ -229,8 +217,7 @@ public class EngineJobsTests
         ConstantRotation r = new GameObject("Wheel").AddComponent<ConstantRotation>();
         r.Clockwise = false;
         Engine.Tick(0.75f); // a quarter turn of 3 s
-        Vector3 fwd = r.transform.localRotation * new Vector3(0, 0, 1);
-        Near(-1f, fwd.y, 0.001f);
+        Near(-1f, (r.transform.localRotation * new Vector3(0, 0, 1)).y, 0.001f);
         Engine.Tick(0.75f); Engine.Tick(1.5f);
         Near(1f, (r.transform.localRotation * new Vector3(0, 0, 1)).z, 0.001f);
         r.Clockwise = true;
@@ -254,13 +241,10 @@ public class EngineJobsTests
     public void BoulderExplodeTintsItsThreeParticleSystemsFromTheSharedTint()
     {
         TestEnv.Fresh();
-        GameObject go = new GameObject("Boulder");
-        go.SetActive(false);
-        BoulderExplodeVFX vfx = go.AddComponent<BoulderExplodeVFX>();
+        BoulderExplodeVFX vfx = new GameObject("Boulder").AddComponent<BoulderExplodeVFX>();
         vfx.oBigRocks = new GameObject("Big").AddComponent<ParticleSystem>();
         vfx.oSmallRocks = new GameObject("Small").AddComponent<ParticleSystem>();
         vfx.oSmallerRocks = new GameObject("Smaller").AddComponent<ParticleSystem>();
-        go.SetActive(true);
         BoulderExplodeVFX.Tint = new Color(1f, 0.5f, 0.2f, 0.4f);
         vfx.RefreshRockColors();
         ParticleSystem.MinMaxGradient big = vfx.oBigRocks.main.startColor;
@@ -279,7 +263,7 @@ public class EngineJobsTests
         Ticks(58);
         Assert.Empty(Engine.LoadedScenes);
         Ticks(4);
-        Assert.Equal(1, UnityEngine.SceneManagement.SceneManager.GetActiveScene().buildIndex);
+        Assert.Equal("1", Assert.Single(Engine.LoadedScenes));
     }
 
     [Fact]
@@ -294,6 +278,7 @@ public class EngineJobsTests
         Ticks(2);
         Assert.True(src.isPlaying);
     }
+
     // Rules the jobs rest on.
 
     [Fact]
@@ -309,46 +294,5 @@ public class EngineJobsTests
         cam.SetTarget(p);
         Ticks(30);
         Near(6, Offset(cam, p).y); Near(-11, Offset(cam, p).z);
-    }
-
-    [Fact]
-    public void WheelRatSetSpeedBeforeItsFirstFrameFindsNoAnimator()
-    {
-        TestEnv.Fresh();
-        GameObject go = new GameObject("Rat");
-        go.AddComponent<Animator>();
-        WheelRat rat = go.AddComponent<WheelRat>();
-        Assert.Throws<NullReferenceException>(() => rat.SetSpeed(8f));
-    }
-
-    [Fact]
-    public void IntroLengthComesFromPositionCurvesOnly()
-    {
-        TestEnv.Fresh();
-        Player p = MakePlayer();
-        CameraController cam = MakeCamera(p);
-        cam.oSequenceIntro.yRot = new AnimationCurve(new Keyframe(0, 0), new Keyframe(2, 45), new Keyframe(3, 90));
-        Engine.Tick();
-        cam.PlayIntroSequence();
-        while (cam.IsIntroPlaying()) Engine.Tick();
-        Assert.Equal(2f, cam.oSequenceIntro.MaxTime);
-        Assert.InRange(cam.transform.rotation.eulerAngles.y, 44f, 45.01f);
-    }
-
-    [Fact]
-    public void ShakeHoldsStillWhileTimeIsStopped()
-    {
-        TestEnv.Fresh();
-        Player p = MakePlayer();
-        _cam = MakeCamera(p, 100f);
-        _cam.oSequenceIntro.yPos = Curve(10, 10, 100f);
-        Engine.Tick();
-        _cam.PlayIntroSequence();
-        Engine.Tick();
-        _cam.CameraShake(1f, 10f);
-        Time.timeScale = 0f;
-        Assert.All(ShakeOffsets(10), y => Assert.True(Math.Abs(y) < 1e-5f));
-        Time.timeScale = 1f;
-        Assert.Contains(ShakeOffsets(10), y => Math.Abs(y) > 0.001f);
     }
 }

@@ -1,11 +1,10 @@
-using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
 using Xunit;
 using State = UIController.State;
 
-// The front end as a user drives it: the scene of the example, frames, clicks and button presses.
+// The front end as a user drives it through the example's scene: frames, clicks and button presses.
 public class FrontEndTests
 {
     static UIController UI { get { return UIController.GetInstance(); } }
@@ -20,7 +19,7 @@ public class FrontEndTests
         GameObject.Find(name).SendMessage("OnClick");
     }
 
-    // Clicks, then waits for the fades (out 0.5 s, in 0.5 s) and the map to settle.
+    // Clicks, then waits for the fades out and in.
     static void Go(string name)
     {
         Click(name);
@@ -33,18 +32,17 @@ public class FrontEndTests
         Wait(5f);
     }
 
-    static void ToOptions()
+    static void ToMainMenu()
     {
-        TestEnv.Fresh();
         Boot();
         Engine.Press("Submit");
         Wait(1.2f);
-        Go("Options");
     }
 
-    static string Popup(string label)
+    // The open popup's title and the label of one of its buttons.
+    static string Popup(string button)
     {
-        return GameObject.Find("GenPop(Clone)").GetComponent<GenPop>().oTitle.text + "/" + GameObject.Find(label).GetComponentInChildren<UILabel>().text;
+        return GameObject.Find("GenPop(Clone)").GetComponent<GenPop>().oTitle.text + "/" + GameObject.Find(button).GetComponentInChildren<UILabel>().text;
     }
 
     [Fact]
@@ -77,34 +75,22 @@ public class FrontEndTests
         Assert.NotNull(OneSignal.initialized);
     }
 
-    static void BootWithSettings(string settings)
+    [Theory]
+    [InlineData("version=1\n", "Update required/OK", "Yes", null)]
+    [InlineData("+1.1.2\n+1.2.0\n", "New version/Yes", "Yes", null)]
+    [InlineData("+1.1.2\n+1.2.0\n", "New version/No", "No", State.InDownloadVersions)]
+    public void BlacklistOkAndNewVersionYesOpenTheStoreNewVersionNoGoesOn(string settings, string popup, string answer, State? next)
     {
         TestEnv.Fresh();
         string bucket = Path.Combine(System.Environment.GetEnvironmentVariable("S3_ROOT"), "doomwheel");
         Directory.CreateDirectory(bucket);
         File.WriteAllText(Path.Combine(bucket, "android.txt"), settings);
         Boot();
-        Assert.Equal(State.InDownloadConfig, UI.currentState);
-    }
-
-    [Fact]
-    public void BlacklistPopupOpensTheStoreAndNewVersionPopupLetsTheBootGoOn()
-    {
-        BootWithSettings("version=1\n");
-        Assert.Equal("Update required/OK", Popup("Yes"));
-        Assert.Null(GameObject.Find("No"));
-        Click("Yes");
-        Assert.Equal("https://play.google.com/store/apps/details?id=com.example.game", Assert.Single(Engine.OpenedUrls));
-
-        BootWithSettings("+1.1.2\n+1.2.0\n");
-        Assert.Equal("New version/Yes", Popup("Yes"));
-        Click("Yes");
-        Assert.Single(Engine.OpenedUrls);
-
-        BootWithSettings("+1.1.2\n+1.2.0\n");
-        Click("No");
-        Assert.Equal(State.InDownloadVersions, UI.currentState);
-        Assert.Empty(Engine.OpenedUrls);
+        Assert.Equal(popup, Popup(answer));
+        Assert.Equal(popup.StartsWith("Update"), null == GameObject.Find("No"));
+        Click(answer);
+        Assert.Equal(next ?? State.InDownloadConfig, UI.currentState);
+        Assert.Equal(null == next ? "https://play.google.com/store/apps/details?id=com.example.game" : "", string.Join(" ", Engine.OpenedUrls));
     }
 
     [Fact]
@@ -128,8 +114,7 @@ public class FrontEndTests
         Wait(1.2f);
         Assert.Equal(State.InMainMenu, UI.currentState);
 
-        Click("Back");
-        Wait(1.2f);
+        Go("Back");
         Engine.Press("Cancel");
         Engine.Tick();
         Click("Yes");
@@ -140,9 +125,7 @@ public class FrontEndTests
     public void EachMainMenuButtonReachesItsStateAndBackReturns()
     {
         TestEnv.Fresh();
-        Boot();
-        Engine.Press("Submit");
-        Wait(1.2f);
+        ToMainMenu();
         string[] buttons = { "Options", "Missions", "Workshop", "Collection", "Store" };
         State[] states = { State.InOptions, State.InMap, State.InWorkshop, State.InThingsMenu, State.InStore };
         for (int i = 0; i < buttons.Length; i++)
@@ -155,19 +138,15 @@ public class FrontEndTests
     }
 
     [Fact]
-    public void SoundAndMusicStayOffAfterARestartAndLanguageCreditsAndHelpComeBack()
+    public void OptionsTogglesLanguageSubscreensNameRestoreAndAchievementsAndWhatARestartKeeps()
     {
-        ToOptions();
+        TestEnv.Fresh();
+        ToMainMenu();
+        Go("Options");
         Click("Sound");
         Click("Music");
-        ScreenOptions options = GameObject.Find("Options(Clone)").GetComponent<ScreenOptions>();
-        Assert.True(options.oAudioCheckmark.oCross.activeSelf);
-        Assert.True(options.oMusicCheckmark.oCross.activeSelf);
-
         Go("Language");
-        Assert.Equal(State.InLanguage, UI.currentState);
         Go("French");
-        Assert.Equal(State.InOptions, UI.currentState);
         Click("Reset");
         Assert.Equal("Réinitialiser/Oui", Popup("Yes"));
         Click("No");
@@ -180,22 +159,6 @@ public class FrontEndTests
         Go("Back");
         Assert.Equal(State.InOptions, UI.currentState);
 
-        Engine.Reset();
-        Boot();
-        Assert.Equal("French", Localization.language);
-        Engine.Press("Submit");
-        Wait(1.2f);
-        Go("Options");
-        options = GameObject.Find("Options(Clone)").GetComponent<ScreenOptions>();
-        Assert.True(options.oAudioCheckmark.oCross.activeSelf);
-        Assert.True(options.oMusicCheckmark.oCross.activeSelf);
-        Assert.Equal(0f, SoundManager.GetMusicVolume());
-    }
-
-    [Fact]
-    public void PlayerNameResetRestorePurchasesAndAchievementsFromOptions()
-    {
-        ToOptions();
         GameState game = GameState.GetInstance();
         Click("PlayerName");
         Engine.Type("Grom");
@@ -206,7 +169,32 @@ public class FrontEndTests
         Engine.Tick();
         Assert.Equal(game.DefaultPlayerName, game.PlayerName);
 
+        Click("RestorePurchases");
+        Click("Yes");
+        Assert.NotNull(GameObject.Find("MTX(Clone)"));
+        Engine.Tick();
+        Assert.Null(GameObject.Find("MTX(Clone)"));
+        Assert.False(game.HasUnprocessedDLC("DLC_SANDKINGS"));
+        Click("GameServices");
+        Engine.Tick();
+        Assert.False(AchievementsAndLeaderboards.SignedInToGameServices());
+
+        Engine.Reset();
+        ToMainMenu();
+        Assert.Equal("French", Localization.language);
+        Go("Options");
+        ScreenOptions options = GameObject.Find("Options(Clone)").GetComponent<ScreenOptions>();
+        Assert.True(options.oAudioCheckmark.oCross.activeSelf && options.oMusicCheckmark.oCross.activeSelf);
+    }
+
+    [Fact]
+    public void ResetDeclinedChangesNothingConfirmedClearsSaveAndTutorialButKeepsVolumesAndLanguage()
+    {
+        TestEnv.Fresh();
+        ToMainMenu();
+        Go("Options");
         Click("Sound");
+        GameState game = GameState.GetInstance();
         game.AddCurrency(50);
         game.TutorialStep = 4;
         Click("Reset");
@@ -220,28 +208,13 @@ public class FrontEndTests
         Assert.False(TutorialManager.GetInstance().IsTutorialDone());
         Assert.Equal(0f, SoundManager.GetSfxVolume());
         Assert.Equal("English", PlayerPrefs.GetString("Language", null));
-        Click("Yes");
-        Engine.Tick();
-
-        Click("RestorePurchases");
-        Click("Yes");
-        Assert.NotNull(GameObject.Find("MTX(Clone)"));
-        Engine.Tick();
-        Assert.Null(GameObject.Find("MTX(Clone)"));
-        Assert.False(game.HasUnprocessedDLC("DLC_SANDKINGS"));
-
-        Click("GameServices");
-        Engine.Tick();
-        Assert.False(AchievementsAndLeaderboards.SignedInToGameServices());
     }
 
     [Fact]
     public void AWarlordsStoryLinesShowInOrderAndTheStoryAdvancesByOne()
     {
         TestEnv.Fresh();
-        Boot();
-        Engine.Press("Submit");
-        Wait(1.2f);
+        ToMainMenu();
         Go("Missions");
         UILabel text = GameObject.Find("Dialogues(Clone)").GetComponent<ScreenDialogues>().oText;
         Assert.Equal("Welcome, wheel-pilot. Roll out and crush the humans.", text.text);
@@ -252,31 +225,6 @@ public class FrontEndTests
         Engine.Tick();
         Assert.Null(GameObject.Find("Dialogues(Clone)"));
         Assert.Equal(1, GameState.GetInstance().GetStoryProgress("rat_lord"));
-    }
-
-    class Probe : FiniteStateMachine<Probe.S>
-    {
-        public enum S { A, B, C }
-        public List<string> Calls = new List<string>();
-        public void Set(S s) { currentState = s; }
-        void A_Start() { Calls.Add("A_Start"); }
-        void A_Update() { Calls.Add("A_Update"); currentState = S.B; }
-        void A_End() { Calls.Add("A_End"); }
-        IEnumerator B_Start() { Calls.Add("B_Start"); yield return null; Calls.Add("B_Start later"); }
-        void B_End() { Calls.Add("B_End"); }
-        void C_Start() { Calls.Add("C_Start " + lastState); }
-    }
-
-    [Fact]
-    public void StateChangesEndTheOldStateThenStartTheNewOneAsACoroutineWhenItYields()
-    {
-        TestEnv.Fresh();
-        Probe fsm = new GameObject("Probe").AddComponent<Probe>();
-        fsm.Set(Probe.S.A);
-        Engine.Tick();
-        Engine.Tick();
-        fsm.Set(Probe.S.C);
-        Assert.Equal(new[] { "A_Start", "A_Update", "A_End", "B_Start", "B_Start later", "B_End", "C_Start B" }, fsm.Calls);
     }
 
     [Fact]

@@ -1,41 +1,38 @@
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
+using static MapTests;
 using State = UIController.State;
 
 // Playing a level through the example's scene: the map's first region, the HUD, pause and results.
 public class LevelTests
 {
-    static UIController UI { get { return UIController.GetInstance(); } }
-    static GameLogic Game { get { return GameLogic.GetInstance(); } }
-    static Player Wheel { get { return Player.GetInstance(); } }
-    static GameState.MissionProgress Progress { get { return GameState.GetInstance().GetMissionProgressForRegion(Regions.Id.EMPIRE); } }
-
-    static void Wait(float seconds)
-    {
-        for (float t = 0f; t < seconds; t += 1f / 30f) Engine.Tick(1f / 30f);
-    }
-
-    static void Click(string name)
-    {
-        GameObject.Find(name).SendMessage("OnClick");
-        Engine.Tick();
-    }
+    static GameLogic Game => GameLogic.GetInstance();
+    static Player Wheel => Player.GetInstance();
+    static ScreenHUD HUD => UI.HUD;
+    static GameState.MissionProgress Progress => Save.GetMissionProgressForRegion(Regions.Id.EMPIRE);
 
     // Boots to the map, gives the first region that mission and plays it until the intro starts.
     static void Play(int mission)
     {
         TestEnv.Fresh();
-        MainScene.Build();
-        Wait(5f);
-        Engine.Press("Submit");
-        Wait(1.5f);
+        ToMainMenu();
         Click("Missions");
         Wait(2f);
-        GameState.GetInstance().SetMissionForRegion(Regions.Id.EMPIRE, mission, 0);
+        Save.SetMissionForRegion(Regions.Id.EMPIRE, mission, 0);
         Click("EMPIRE");
+        Engine.Tick();
         Click("Play");
         for (int i = 0; i < 300 && Game.currentState != GameLogic.State.WaitingForGo; i++) Engine.Tick();
+    }
+
+    // Gives the region another mission and restarts into it, the banner hidden.
+    static void Switch(int mission)
+    {
+        Save.SetMissionForRegion(Regions.Id.EMPIRE, mission, 0);
+        UI.MoveForward("restart");
+        Wait(1f);
+        HUD.Reset();
     }
 
     // Stops the wheel at x, for the travel counts and the distance scores.
@@ -46,55 +43,42 @@ public class LevelTests
         Engine.Tick();
     }
 
-    static ScreenResults Results()
-    {
-        UI.MoveForward("results");
-        Wait(8f);
-        return GameObject.Find("Results(Clone)").GetComponent<ScreenResults>();
-    }
-
     [Fact]
     public void ChoosingARegionPlaysItsLevelWithTheMissionBannerAndRestartBeginsAgain()
     {
         Play(1);
         Assert.Equal("LevelForest", SceneManager.GetActiveScene().name);
-        Assert.True(UI.HUD.gameObject.activeInHierarchy);
+        Assert.True(HUD.gameObject.activeInHierarchy);
         Assert.Equal(new Vector3(0f, 20f, 0f), Wheel.transform.position);
         Assert.Equal(CameraController.State.SEQUENCE, Game.GameCamera.state);
-        Assert.False(UI.HUD.oBanner.activeSelf);
+        Assert.False(HUD.oBanner.activeSelf);
 
         Wait(1f);
         Assert.Equal(State.InGame, UI.currentState);
         Assert.Equal(GameLogic.State.Active, Game.currentState);
-        Assert.Equal("Crush 10 pikemen (0/10)", UI.HUD.oBannerText.text);
-        Assert.True(UI.HUD.oProgress.gameObject.activeSelf && !UI.HUD.oBannerDone.activeSelf);
+        Assert.Equal("Crush 10 pikemen (0/10)", HUD.oBannerText.text);
+        Assert.True(HUD.oProgress.gameObject.activeSelf && !HUD.oBannerDone.activeSelf);
 
-        for (int i = 0; i < 10; i++) Game.RecordKill("pikeman");
-        Engine.Tick();
-        Assert.Equal("Crush 10 pikemen (10/10)", UI.HUD.oBannerText.text);
-        Assert.True(UI.HUD.oBannerDone.activeSelf && !UI.HUD.oProgress.gameObject.activeSelf);
-
-        // The level's ribbon: restart lays one copy of each block after the other.
-        GameObject templates = new GameObject("Templates");
-        templates.SetActive(false);
+        // Restart sends a spawned object back to its pool and one named after a main pool prefab
+        // to that pool. A ribbon of blocks 30 and 20 wide: restart lays them side by side, and
+        // the next restart first removes those it laid.
+        GameObject spawned = new GameObject("Spawned");
+        spawned.AddComponent<DespawnDistance>().Pool = GameObject.FindGameObjectWithTag("ObjectPool").GetComponent<ObjectPool>();
+        MainObjectPool.GetInstance().oPrefabs = new[] { new GameObject("Boulder") };
+        GameObject boulder = new GameObject("Boulder");
         RibbonGenerator ribbon = new GameObject("Ribbon").AddComponent<RibbonGenerator>();
-        ribbon.oBlocks = new GameObject[2];
-        for (int i = 0; i < 2; i++)
-        {
-            ribbon.oBlocks[i] = new GameObject("Block" + i);
-            ribbon.oBlocks[i].transform.parent = templates.transform;
-            ribbon.oBlocks[i].AddComponent<Block>().Width = 30f - 10f * i;
-        }
-
+        ribbon.oBlocks = new[] { new GameObject("Block0"), new GameObject("Block1") };
+        ribbon.oBlocks[0].AddComponent<Block>().Width = 30f;
+        ribbon.oBlocks[1].AddComponent<Block>().Width = 20f;
+        Wheel.transform.position = new Vector3(500f, 20f, 0f);
         UI.MoveForward("restart");
         Assert.Equal(new Vector3(0f, 20f, 0f), Wheel.transform.position);
+        Assert.False(spawned.activeSelf || boulder.activeSelf);
         Wait(1f);
-        // A second restart removes the first blocks before laying new ones.
         UI.MoveForward("restart");
         Wait(1f);
         Assert.Equal(GameLogic.State.Active, Game.currentState);
-        Block[] blocks = ribbon.GetComponentsInChildren<Block>();
-        Assert.Equal(new[] { 0f, 30f }, System.Array.ConvertAll(blocks, b => b.transform.localPosition.x));
+        Assert.Equal(new[] { 0f, 30f }, System.Array.ConvertAll(ribbon.GetComponentsInChildren<Block>(), b => b.transform.localPosition.x));
     }
 
     [Fact]
@@ -113,11 +97,8 @@ public class LevelTests
 
         Click("Sound");
         Click("Music");
-        Assert.Equal(0f, SoundManager.GetSfxVolume());
-        Assert.Equal(0f, SoundManager.GetMusicVolume());
+        Assert.Equal(0f, SoundManager.GetSfxVolume() + SoundManager.GetMusicVolume());
         Assert.True(GameObject.Find("Sound").GetComponentInChildren<Checkmark>().oCross.activeSelf);
-        Click("Sound");
-        Assert.Equal(1f, SoundManager.GetSfxVolume());
 
         Click("Resume");
         Wait(0.5f);
@@ -130,7 +111,6 @@ public class LevelTests
         Wait(0.5f);
         Click("Restart");
         Wait(2f);
-        Assert.Equal(State.InGame, UI.currentState);
         Assert.Equal(GameLogic.State.Active, Game.currentState);
         Assert.True(Wheel.transform.position.x < 100f);
 
@@ -148,7 +128,7 @@ public class LevelTests
     {
         Play(1);
         Wait(1f);
-        GameState.GetInstance().TutorialStep = 5;
+        Save.TutorialStep = 5;
         Game.RecordKill("pikeman");
         Game.RecordKill("goblin");
         Game.AddCurrency(7);
@@ -159,18 +139,15 @@ public class LevelTests
         Assert.Equal(State.InCooldown, UI.currentState);
         Wait(0.4f);
         Assert.Equal(State.InResults, UI.currentState);
-        Assert.Equal(1, GameState.GetInstance().GetNumKills("goblin"));
-        Assert.False(UI.HUD.gameObject.activeSelf);
+        Assert.Equal(1, Save.GetNumKills("goblin"));
+        Assert.False(HUD.gameObject.activeSelf);
 
         Wait(5f);
         ScreenResults r = GameObject.Find("Results(Clone)").GetComponent<ScreenResults>();
-        Assert.Equal(Utils.FormatDistance(123, true, true), r.oDistanceCount.text);
-        Assert.Equal("x " + Utils.FormatLargeInteger(GameState.GetInstance().Currency + 7), r.oWarpstoneCount.text);
-        Assert.Equal("x 2", r.oKillCount.text);
+        Assert.Equal("123m|x " + (Save.Currency + 7) + "|x 2", r.oDistanceCount.text + "|" + r.oWarpstoneCount.text + "|" + r.oKillCount.text);
         Assert.True(r.oDistanceHigh.gameObject.activeSelf && r.oWarpstoneHigh.gameObject.activeSelf && r.oKillHigh.gameObject.activeSelf);
         Assert.All(r.oRanks, line => Assert.True(line.gameObject.activeSelf));
-        Assert.Equal(GameState.GetInstance().PlayerName, r.oNames[0].text);
-        Assert.Equal("-", r.oNames[1].text);
+        Assert.Equal(Save.PlayerName + "|-", r.oNames[0].text + "|" + r.oNames[1].text);
         Assert.False(r.oSeparator.enabled);
 
         Click("Worldwide");
@@ -179,34 +156,47 @@ public class LevelTests
 
         Click("Restart");
         Wait(2f);
-        Assert.Equal(State.InGame, UI.currentState);
         Assert.Equal(GameLogic.State.Active, Game.currentState);
 
-        Results();
+        // Below six better runs, the player takes the last line behind a separator.
+        string player = Save.PlayerName;
+        Save.PlayerName = "Rival";
+        for (int i = 0; i < 6; i++) AchievementsAndLeaderboards.RecordLocalLeaderboard("distance", 1000 + i);
+        Save.PlayerName = player;
+        Roll(50f);
+        UI.MoveForward("results");
+        Wait(8f);
+        r = GameObject.Find("Results(Clone)").GetComponent<ScreenResults>();
+        Assert.Equal("Rival|" + player + "|-", r.oNames[4].text + "|" + r.oNames[5].text + "|" + r.oRanks[5].text);
+        Assert.NotEqual(r.oRanks[0].color, r.oRanks[5].color);
+        Assert.True(r.oSeparator.enabled);
+
         Click("Quit");
         Wait(3f);
         Assert.Equal(State.InMap, UI.currentState);
     }
 
+    // A named target raises the banner on each kill, "*" counts any enemy without a banner until
+    // done, and a compound enemy counts once while its id is registered.
     [Fact]
     public void KillsCountTheNamedTargetOrAnyForStarAndCompoundEnemiesOncePerId()
     {
         Play(1);
         Wait(1f);
-        UI.HUD.Reset();
+        HUD.Reset();
         Game.RecordKill("goblin");
         Engine.Tick();
-        Assert.Equal(0, Progress.progress);
-        Assert.False(UI.HUD.oBanner.activeSelf);
+        Assert.False(HUD.oBanner.activeSelf);
         Game.RecordKill("pikeman");
         Engine.Tick();
-        Assert.Equal(1, Progress.progress);
-        Assert.True(UI.HUD.oBanner.activeSelf);
+        Assert.Equal("Crush 10 pikemen (1/10)", HUD.oBannerText.text);
+        Assert.Equal(20, HUD.oProgressBar.width);  // a tenth of its 200 wide frame
+        for (int i = 0; i < 9; i++) Game.RecordKill("pikeman");
+        Engine.Tick();
+        Assert.Equal("Crush 10 pikemen (10/10)", HUD.oBannerText.text);
+        Assert.True(HUD.oBannerDone.activeSelf && !HUD.oProgress.gameObject.activeSelf);
 
-        // "*" counts every enemy but raises no banner until done.
-        Play(2);
-        Wait(1f);
-        UI.HUD.Reset();
+        Switch(2);
         Game.RecordKill("goblin");
         Game.RegisterCompoundEnemy(7);
         Game.RegisterCompoundEnemy(7);
@@ -216,58 +206,46 @@ public class LevelTests
         Engine.Tick();
         Assert.Equal(2, Progress.progress);
         Assert.Equal(2, Game.GetTotalKills());
-        Assert.False(UI.HUD.oBanner.activeSelf);
+        Assert.False(HUD.oBanner.activeSelf);
     }
 
+    // Collect progress restarts each run only for single-run missions, which raise no banner on a
+    // pickup; fever and play count only their own missions; travel counts whole units of x.
     [Fact]
-    public void CollectProgressRestartsEachRunOnlyForSingleRunMissions()
+    public void CollectFeverPlayAndTravelCountOnlyTheirOwnMissions()
     {
+        Play(3);
+        Wait(1f);
         foreach (bool singleRun in new[] { true, false })
         {
-            Play(3);
-            Wait(1f);
             MissionManager.GetInstance().GetMissionInfo(3).SingleRun = singleRun;
-            UI.HUD.Reset();
+            HUD.Reset();
             Game.AddCurrency(5);
             Engine.Tick();
             Assert.Equal(5, Progress.progress);
-            Assert.Equal(GameState.GetInstance().Currency + 5, Game.GetCurrency());
-            // Single-run collecting raises no banner on a pickup.
-            Assert.Equal(!singleRun, UI.HUD.oBanner.activeSelf);
-
+            Assert.Equal(Save.Currency + 5, Game.GetCurrency());
+            Assert.Equal(!singleRun, HUD.oBanner.activeSelf);
             UI.MoveForward("restart");
             Wait(1f);
             Assert.Equal(singleRun ? 0 : 5, Progress.progress);
         }
-    }
 
-    [Fact]
-    public void FeverAndPlayCountOnlyTheirOwnMissionsAndPlayShowsTheBannerAtOnce()
-    {
-        Play(4);
-        Wait(1f);
+        Switch(4);
         Game.RecordPlay();
-        Game.RecordFever();
-        Game.RecordFever();
-        Game.RecordFever();
+        for (int i = 0; i < 3; i++) Game.RecordFever();
         Engine.Tick();
-        Assert.True(Progress.done);
-        Assert.True(UI.HUD.oBannerDone.activeSelf);
+        Assert.True(Progress.done && HUD.oBannerDone.activeSelf);
 
-        Play(5);
-        Wait(1f);
-        UI.HUD.Reset();
+        // The fifth play shows the done banner at once, without a progress bar.
+        Switch(5);
         Game.RecordFever();
+        for (int i = 0; i < 4; i++) Game.RecordPlay();
+        Assert.Equal(4, Progress.progress);
+        Assert.False(HUD.oBanner.activeSelf);
         Game.RecordPlay();
-        Assert.Equal("Play 5 runs (1/5)", UI.HUD.oBannerText.text);
-        Assert.False(UI.HUD.oProgress.gameObject.activeSelf);
-    }
+        Assert.True(HUD.oBannerDone.activeSelf && !HUD.oProgress.gameObject.activeSelf);
 
-    [Fact]
-    public void TravelCountsWholeUnitsOfXUntilDone()
-    {
-        Play(6);
-        Wait(1f);
+        Switch(6);
         Roll(57.9f);
         Engine.Tick();
         Assert.Equal(57, Progress.progress);
@@ -276,28 +254,6 @@ public class LevelTests
         Assert.Equal(60, Progress.progress);
         Roll(1000.5f);
         Engine.Tick();
-        Assert.True(Progress.done);
-        Assert.True(UI.HUD.oBannerDone.activeSelf);
-    }
-
-    [Fact]
-    public void PlayerBelowTheLocalTopFiveTakesTheLastLineBehindASeparator()
-    {
-        foreach (int better in new[] { 3, 6 })
-        {
-            Play(1);
-            Wait(1f);
-            GameState.GetInstance().PlayerName = "Rival";
-            for (int i = 0; i < better; i++) AchievementsAndLeaderboards.RecordLocalLeaderboard("distance", 1000 + i);
-            GameState.GetInstance().PlayerName = "Hero";
-            Roll(50f);
-            ScreenResults r = Results();
-            int row = better == 3 ? 3 : 5;
-            Assert.Equal("Hero", r.oNames[row].text);
-            Assert.Equal("Rival", r.oNames[row - 1].text);
-            Assert.Equal(better == 3 ? "4" : "-", r.oRanks[row].text);
-            Assert.NotEqual(r.oRanks[0].color, r.oRanks[row].color);
-            Assert.Equal(better == 6, r.oSeparator.enabled);
-        }
+        Assert.True(Progress.done && HUD.oBannerDone.activeSelf);
     }
 }

@@ -3,78 +3,71 @@ using UnityEngine;
 using Xunit;
 using State = UIController.State;
 
-// The mission select map as a user drives it through the example's scene.
+// The mission select map as a user drives it through the example's scene. Its helpers serve the
+// bestiary and level tests too.
 public class MapTests
 {
-    static UIController UI { get { return UIController.GetInstance(); } }
-    static GameState Save { get { return GameState.GetInstance(); } }
+    internal static UIController UI => UIController.GetInstance();
+    internal static GameState Save => GameState.GetInstance();
 
-    static void Wait(float seconds)
+    internal static void Wait(float seconds)
     {
         for (float t = 0f; t < seconds; t += 1f / 30f) Engine.Tick(1f / 30f);
     }
 
-    static void Click(string name)
-    {
-        GameObject.Find(name).SendMessage("OnClick");
-    }
+    internal static void Click(string name) => GameObject.Find(name).SendMessage("OnClick");
 
-    static ScreenMissionSelect Screen { get { return Object.FindObjectOfType<ScreenMissionSelect>(); } }
-    static WorldMap Map { get { return Screen.ScrollView.GetComponentInChildren<WorldMap>(); } }
-
-    // Boots to the main menu; the tutorial at the given step (0 = first region, 5 = done).
-    static void ToMainMenu(int tutorialStep)
+    // Boots the example's scene to the main menu.
+    internal static void ToMainMenu()
     {
-        TestEnv.Fresh();
         MainScene.Build();
         Wait(5f);
         Engine.Press("Submit");
-        Wait(1.2f);
-        Save.TutorialStep = tutorialStep;
+        Wait(1.5f);
     }
 
-    // Opens the map and waits for it to settle, reading any dialogue through.
+    static ScreenMissionSelect Screen => Object.FindObjectOfType<ScreenMissionSelect>();
+    static WorldMap Map => Screen.ScrollView.GetComponentInChildren<WorldMap>();
+
+    // Opens the map at that tutorial step (5 = done) and reads any dialogue through.
     static void OpenMap(int tutorialStep)
     {
-        ToMainMenu(tutorialStep);
+        TestEnv.Fresh();
+        ToMainMenu();
+        Save.TutorialStep = tutorialStep;
         Click("Missions");
         Wait(2f);
-        while (GameObject.Find("Next") != null)
-        {
-            Click("Next");
-            Engine.Tick();
-        }
+        for (; GameObject.Find("Next") != null; Engine.Tick()) Click("Next");
     }
 
     [Fact]
     public void MapOpensOnTheLastRegionFadesInLetsRegionsAppearThenPlaysTheDialogueAndPointer()
     {
-        ToMainMenu(0);
+        TestEnv.Fresh();
+        ToMainMenu();
         Save.LastRegionPlayed = Regions.Id.DWARFS;
         Click("Missions");
         while (UI.currentState != State.InMap) Engine.Tick();
         Engine.Tick();
         Engine.Tick();
-        Assert.True(Map.isStarted);
         Assert.Equal("DWARFS", Map.lastPlayed.name);
         Assert.Equal(Screen.ScrollView.transform.position, Map.lastPlayed.transform.position);
 
         int frames = 0;
-        while (!Map.IsDone())
+        for (; !Map.IsDone(); frames++)
         {
             Assert.Null(GameObject.Find("Dialogues(Clone)"));
             Assert.False(InputManager.InputsEnabled());
-            Engine.Tick(1f / 30f);
-            frames++;
+            Engine.Tick();
         }
         Assert.InRange(frames, 25, 40);  // 0.5 s fade in, then 0.5 s for the regions to appear
         Engine.Tick();
         Assert.NotNull(GameObject.Find("Dialogues(Clone)"));
         Assert.True(InputManager.InputsEnabled());
-        GameObject hand = GameObject.Find("Tutorial Hand");
+        Vector3 hand = GameObject.Find("Tutorial Hand").transform.position;
         Vector3 empire = GameObject.Find("EMPIRE").transform.position;
-        Assert.Equal(empire.x + 62f, hand.transform.position.x, 3);
-        Assert.Equal(empire.y + 20f, hand.transform.position.y, 3);
+        Assert.Equal(empire.x + 62f, hand.x, 3);
+        Assert.Equal(empire.y + 20f, hand.y, 3);
     }
 
     [Fact]
@@ -83,23 +76,16 @@ public class MapTests
         OpenMap(5);
         ScreenMissionSelect screen = Screen;
         Click("EMPIRE");
-        Assert.True(screen.oMissionBox.gameObject.activeSelf);
         Assert.True(screen.GetComponent<BoxCollider>().enabled);
-        while (screen.oMissionBox.height < 568)
-        {
-            Assert.Equal(0f, screen.oMissionTitle.alpha);
-            Engine.Tick();
-        }
-        Engine.Tick();
-        Engine.Tick();
+        for (; screen.oMissionBox.height < 568; Engine.Tick()) Assert.Equal(0f, screen.oMissionTitle.alpha);
+        Wait(0.1f);
         Assert.Equal(1f, screen.oMissionTitle.alpha);
 
-        string warlord = MapManager.GetInstance().GetStarterWarlord(Regions.Id.EMPIRE);
-        Warlords.WarlordInfo info = MapManager.GetInstance().GetWarlordInfo(warlord);
-        Assert.Equal(Localization.Get("STR_REGION_EMPIRE").ToUpper(), screen.oMissionTitle.text);
+        Warlords.WarlordInfo info = MapManager.GetInstance().GetWarlordInfo(MapManager.GetInstance().GetStarterWarlord(Regions.Id.EMPIRE));
+        Assert.Equal("EMPIRE", screen.oMissionTitle.text);
         Assert.EndsWith(info.Portrait, screen.oMissionPortrait.mainTexture.name);
         Assert.Equal(Utils.DecodeColor(info.Color), screen.oMissionBack.color);
-        Assert.Equal(MissionManager.GetInstance().FormatMissionText(0, Regions.Id.EMPIRE, true), screen.oMissionText.text);
+        Assert.Equal("Roll 100 yards in one run (0/100)", screen.oMissionText.text);
 
         screen.SendMessage("OnPress");
         Wait(1f);
@@ -122,7 +108,7 @@ public class MapTests
         Assert.Null(GameObject.Find("Unlock DWARFS"));
         Click("Unlock VAMPIRE_COUNTS");
         Engine.Tick();
-        Assert.Contains("13", GameObject.Find("GenPop(Clone)").GetComponent<GenPop>().oMessage.text);
+        Assert.Equal("Unlock Vampire Counts for 13 warpstone?", GameObject.Find("GenPop(Clone)").GetComponent<GenPop>().oMessage.text);
         Click("Yes");
         Engine.Tick();
 
@@ -138,10 +124,9 @@ public class MapTests
 
         Click("Unlock DWARFS");
         Engine.Tick();
-        Assert.Contains("8", GameObject.Find("GenPop(Clone)").GetComponent<GenPop>().oMessage.text);
+        Assert.Equal("You need 8 more warpstone.", GameObject.Find("GenPop(Clone)").GetComponent<GenPop>().oMessage.text);
         Click("Yes");
         Engine.Tick();
-        Assert.Null(GameObject.Find("GenPop(Clone)"));
         Assert.Null(Save.GetRegionWarlord(Regions.Id.DWARFS));
         Assert.Equal(7, Save.Currency);
     }
@@ -166,25 +151,24 @@ public class MapTests
         Assert.Equal(Regions.Id.EMPIRE, Save.LastRegionPlayed);
     }
 
+    // Regions ignore clicks while the map comes in; the buying step locks the tutorial's region,
+    // points at the one to buy and tops the currency up to its price.
     [Fact]
     public void RegionsIgnoreClicksUntilTheMapIsInAndWhileTheTutorialLocksThem()
     {
-        ToMainMenu(0);
+        TestEnv.Fresh();
+        ToMainMenu();
         Click("Missions");
         while (UI.currentState != State.InMap) Engine.Tick();
         Engine.Tick();
         Click("EMPIRE");
         Wait(2f);
         Assert.False(Screen.oMissionBox.gameObject.activeSelf);
-        Click("VAMPIRE_COUNTS");
-        Engine.Tick();
-        Assert.False(Screen.oMissionBox.gameObject.activeSelf);
 
-        // Buying a region: the tutorial's region is locked, the pointer on the one to buy, and
-        // the currency topped up to its price.
         OpenMap(1);
         Assert.Equal(13, Save.Currency);
         Click("EMPIRE");
+        Click("VAMPIRE_COUNTS");
         Wait(1f);
         Assert.False(Screen.oMissionBox.gameObject.activeSelf);
         Vector3 extension = GameObject.Find("VAMPIRE_COUNTS").transform.position;

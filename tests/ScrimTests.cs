@@ -1,33 +1,28 @@
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 
 public class ScrimTests
 {
+	// The black cutout of the example's scene, as UIController fades it (TransitionCutout is the ScreenScrim).
 	[Fact]
 	public void ScrimFadesRestartTheirGroupAndEndInUIController()
 	{
 		TestEnv.Fresh();
-		GameObject ui = new GameObject("UIController");
-		UIController controller = ui.AddComponent<UIController>();
-		ui.SetActive(false);
+		MainScene.Build();
+		for (int i = 0; i < 150; i++) Engine.Tick();
+		UIController ui = UIController.GetInstance();
+		GameObject cutout = GameObject.Find("Quad cutout");
+		ScreenScrim scrim = cutout.GetComponent<ScreenScrim>();
+		TweenAlpha[] tweens = cutout.GetComponents<TweenAlpha>();
 		int ended = 0;
-		FieldInfo callback = typeof(UIController).GetField("fadeCallback", BindingFlags.NonPublic | BindingFlags.Instance);
-		callback.SetValue(controller, (UIController.FadeCallback)(() => ended++));
 
-		GameObject go = new GameObject("Quad cutout");
-		ScreenScrim scrim = go.AddComponent<ScreenScrim>();
-		scrim.oText = new GameObject("Text").AddComponent<UILabel>();
-		TweenAlpha toBlack = Tween(go, 0, 0f, 1f);
-		TweenAlpha fromBlack = Tween(go, 1, 1f, 0f);
-
-		scrim.FadeToLoading(true);
-		Assert.True(toBlack.enabled);
-		Assert.False(fromBlack.enabled);
+		ui.FadeToBlack(() => ended++, true);
+		Assert.True(tweens[0].enabled);
+		Assert.False(tweens[1].enabled);
 		Assert.True(scrim.oText.enabled);
 		Assert.True(scrim.IsFading());
-		Assert.Equal(0f, scrim.GetOpacity());
 		Engine.Tick(0.25f);
+		Assert.Equal(0f, scrim.GetOpacity());
 		Engine.Tick(0.25f);
 		Assert.Equal(0.5f, scrim.GetOpacity(), 3);
 		Engine.Tick(0.25f);
@@ -35,29 +30,14 @@ public class ScrimTests
 		Assert.Equal(1, ended);
 		Assert.False(scrim.IsFading());
 
-		callback.SetValue(controller, (UIController.FadeCallback)(() => ended++));
-		scrim.FadeFromloading();
-		Assert.False(toBlack.enabled);
-		Assert.True(fromBlack.enabled);
-		Assert.Equal(1f, scrim.GetOpacity());
+		ui.FadeFromBlack(() => ended++);
+		Assert.False(tweens[0].enabled);
+		Assert.True(tweens[1].enabled);
 		for (int i = 0; i < 3; i++) Engine.Tick(0.25f);
 		Assert.Equal(0f, scrim.GetOpacity());
 		Assert.Equal(2, ended);
 
-		scrim.FadeToLoading(false);
+		ui.FadeToBlack(null, false);
 		Assert.False(scrim.oText.enabled);
-	}
-
-	static TweenAlpha Tween(GameObject go, int group, float from, float to)
-	{
-		TweenAlpha tween = go.AddComponent<TweenAlpha>();
-		tween.enabled = false;
-		tween.tweenGroup = group;
-		tween.from = from;
-		tween.to = to;
-		tween.duration = 0.5f;
-		tween.eventReceiver = go;
-		tween.callWhenFinished = "EndFade";
-		return tween;
 	}
 }

@@ -5,7 +5,7 @@ using UnityEngine;
 
 public class UICamera : MonoBehaviour
 {
-	public enum ControlScheme { Mouse, Touch, Controller }
+	public enum ControlScheme { Touch, Controller }
 
 	public delegate void BoolDelegate(GameObject go, bool state);
 	public delegate void OnCustomInput();

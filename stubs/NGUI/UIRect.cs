@@ -7,13 +7,13 @@ public abstract class UIRect : MonoBehaviour
 	public abstract float alpha { get; set; }
 
 	// The object this rect was anchored to by SetAnchor, and its offsets: left, bottom, right, top.
-	public GameObject anchorTarget { get; private set; }
-	public int[] anchorOffsets { get; private set; }
+	GameObject _anchorTarget;
+	int[] _anchorOffsets;
 
 	public void SetAnchor(GameObject go, int left, int bottom, int right, int top)
 	{
-		anchorTarget = go;
-		anchorOffsets = new int[] { left, bottom, right, top };
+		_anchorTarget = go;
+		_anchorOffsets = new int[] { left, bottom, right, top };
 	}
 
 	// Anchors are worked out again at the next layout; nothing is laid out here, so what is kept stays.

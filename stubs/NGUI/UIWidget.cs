@@ -1,4 +1,4 @@
-// Stand-in for NGUI's UIWidget and its kinds (UIBasicSprite, UISprite, UITexture, UILabel): they
+// Stand-in for NGUI's UIWidget and its kinds (UISprite, UITexture, UILabel): they
 // keep their colour (alpha is the colour's alpha), size, sprite, texture and text; plain: nothing is drawn.
 using UnityEngine;
 
@@ -15,16 +15,12 @@ public class UIWidget : UIRect
 	}
 }
 
-public class UIBasicSprite : UIWidget
-{
-}
-
-public class UISprite : UIBasicSprite
+public class UISprite : UIWidget
 {
 	public string spriteName;
 }
 
-public class UITexture : UIBasicSprite
+public class UITexture : UIWidget
 {
 	public Texture mainTexture;
 }

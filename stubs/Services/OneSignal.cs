@@ -35,8 +35,8 @@ public class OneSignal : MonoBehaviour
 
 	public class UnityBuilder
 	{
-		public string appID;
-		public NotificationOpened notificationOpenedDelegate;
+		internal string appID;
+		internal NotificationOpened notificationOpenedDelegate;
 
 		public UnityBuilder HandleNotificationOpened(NotificationOpened inNotificationOpenedDelegate)
 		{

@@ -6,7 +6,7 @@ public class Tenjin : MonoBehaviour
 {
 	static Tenjin _instance;
 
-	public string apiKey;
+	string _apiKey;
 	public int connects;
 
 	public static Tenjin getInstance(string apiKey)
@@ -15,13 +15,13 @@ public class Tenjin : MonoBehaviour
 		{
 			_instance = new GameObject("Tenjin").AddComponent<Tenjin>();
 		}
-		_instance.apiKey = apiKey;
+		_instance._apiKey = apiKey;
 		return _instance;
 	}
 
 	public void Connect()
 	{
 		connects++;
-		Debug.Log("Tenjin.Connect " + apiKey);
+		Debug.Log("Tenjin.Connect " + _apiKey);
 	}
 }

@@ -1,19 +1,15 @@
-// Stand-in for Unity's AnimationCurve and Keyframe: keys with tangents, evaluated by cubic Hermite interpolation, clamped outside the keys.
+// Stand-in for Unity's AnimationCurve and Keyframe: keys with flat tangents, evaluated by cubic Hermite interpolation, clamped outside the keys.
 namespace UnityEngine
 {
     public struct Keyframe
     {
         public float time { get; set; }
         public float value { get; set; }
-        public float inTangent { get; set; }
-        public float outTangent { get; set; }
 
-        public Keyframe(float time, float value, float inTangent = 0f, float outTangent = 0f)
+        public Keyframe(float time, float value)
         {
             this.time = time;
             this.value = value;
-            this.inTangent = inTangent;
-            this.outTangent = outTangent;
         }
     }
 
@@ -38,8 +34,6 @@ namespace UnityEngine
             }
         }
 
-        public int length { get { return _keys.Length; } }
-
         public float Evaluate(float time)
         {
             if (_keys.Length == 0) return 0f;
@@ -49,11 +43,8 @@ namespace UnityEngine
             int i = 1;
             while (_keys[i].time < time) i++;
             Keyframe k0 = _keys[i - 1], k1 = _keys[i];
-            float dt = k1.time - k0.time;
-            float s = (time - k0.time) / dt;
-            float s2 = s * s, s3 = s2 * s;
-            return (2 * s3 - 3 * s2 + 1) * k0.value + (s3 - 2 * s2 + s) * dt * k0.outTangent
-                 + (-2 * s3 + 3 * s2) * k1.value + (s3 - s2) * dt * k1.inTangent;
+            float s = (time - k0.time) / (k1.time - k0.time);
+            return k0.value + (k1.value - k0.value) * s * s * (3 - 2 * s);
         }
     }
 }

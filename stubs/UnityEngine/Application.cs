@@ -1,6 +1,6 @@
 // Stand-in for Unity's Application: persistentDataPath is the GAME_DATA setting (default ./data),
 // read on each access and created when missing; OpenURL records and logs; Quit sets the Engine's
-// quit flag; LoadLevel records the scene by build index.
+// quit flag; LoadLevel records the scene by its build index as its name.
 using System;
 using System.IO;
 
@@ -30,6 +30,6 @@ namespace UnityEngine
         public static void Quit() { Engine.QuitRequested = true; }
 
         [Obsolete("Use SceneManager.LoadScene")]
-        public static void LoadLevel(int index) { SceneManagement.SceneManager.LoadScene(index); }
+        public static void LoadLevel(int index) { SceneManagement.SceneManager.LoadScene(index.ToString()); }
     }
 }

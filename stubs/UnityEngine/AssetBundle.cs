@@ -41,25 +41,12 @@ namespace UnityEngine
             return bundle;
         }
 
-        public bool isStreamedSceneAssetBundle { get { return false; } }
-
-        public Object LoadAsset(string name, Type type)
-        {
-            return _assets.FirstOrDefault(a => string.Equals(a.name, name, StringComparison.OrdinalIgnoreCase) && type.IsInstanceOfType(a));
-        }
-
         public AssetBundleRequest LoadAssetAsync(string name, Type type)
         {
-            Object asset = LoadAsset(name, type);
-            return new AssetBundleRequest { asset = asset, allAssets = asset == null ? new Object[0] : new[] { asset } };
+            return new AssetBundleRequest { asset = _assets.FirstOrDefault(a => string.Equals(a.name, name, StringComparison.OrdinalIgnoreCase) && type.IsInstanceOfType(a)) };
         }
 
-        public Object[] LoadAllAssets() { return _assets.ToArray(); }
-
-        public AssetBundleRequest LoadAllAssetsAsync()
-        {
-            return new AssetBundleRequest { asset = _assets.FirstOrDefault(), allAssets = LoadAllAssets() };
-        }
+        public AssetBundleRequest LoadAllAssetsAsync() { return new AssetBundleRequest { asset = _assets.FirstOrDefault() }; }
 
         public void Unload(bool unloadAllLoadedObjects) { }
     }

@@ -1,6 +1,6 @@
 // Stand-in for Unity's Camera: Camera.main is the first enabled camera on an active object tagged
 // MainCamera; points map between world and screen through the camera's transform, its projection
-// (perspective by fieldOfView, or orthographicSize) and the Screen size. Nothing is rendered.
+// (perspective with a 60-degree view, or orthographicSize) and the Screen size. Nothing is rendered.
 using System;
 using System.Linq;
 
@@ -8,20 +8,19 @@ namespace UnityEngine
 {
     public class Camera : Behaviour
     {
-        public float fieldOfView { get; set; } = 60f;
         public bool orthographic { get; set; }
         public float orthographicSize { get; set; } = 5f;
         public RenderTexture targetTexture { get; set; }
 
         public static Camera main
         {
-            get { return Object.FindObjectsOfType<Camera>().FirstOrDefault(c => c.enabled && c.CompareTag("MainCamera")); }
+            get { return Object.FindObjectsOfType<Camera>().FirstOrDefault(c => c.enabled && c.gameObject.tag == "MainCamera"); }
         }
 
         // Half the view's height at distance z in front of the camera.
         float HalfHeight(float z)
         {
-            return orthographic ? orthographicSize : (float)Math.Tan(fieldOfView * Math.PI / 360.0) * z;
+            return orthographic ? orthographicSize : (float)Math.Tan(Math.PI / 6) * z;
         }
 
         public Vector3 WorldToScreenPoint(Vector3 position)

@@ -32,7 +32,6 @@ namespace UnityEngine
             GameObject go = new GameObject(from.name);
             go._active = parent != null && from.activeSelf;
             go.tag = from.tag;
-            go.layer = from.layer;
             map[from] = go;
             map[from.transform] = go.transform;
             if (parent != null) go.transform.SetParent(parent.transform, false);

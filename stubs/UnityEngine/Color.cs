@@ -22,14 +22,5 @@ namespace UnityEngine
 
         // Scales all four channels, alpha included.
         public static Color operator *(Color c, float f) { return new Color(c.r * f, c.g * f, c.b * f, c.a * f); }
-
-        // t is clamped to 0..1.
-        public static Color Lerp(Color a, Color b, float t)
-        {
-            t = System.Math.Clamp(t, 0f, 1f);
-            return new Color(a.r + (b.r - a.r) * t, a.g + (b.g - a.g) * t, a.b + (b.b - a.b) * t, a.a + (b.a - a.a) * t);
-        }
-
-        public override string ToString() { return "RGBA(" + r + ", " + g + ", " + b + ", " + a + ")"; }
     }
 }

@@ -1,6 +1,5 @@
 // Stand-in for Unity's Component: something attached to a GameObject, with the lookups of its
 // GameObject (GetComponent family), its name and the messages it forwards.
-using System;
 
 namespace UnityEngine
 {
@@ -11,17 +10,14 @@ namespace UnityEngine
 
         public GameObject gameObject { get { return _gameObject; } }
         public Transform transform { get { return _gameObject == null ? null : _gameObject.transform; } }
-        public string tag { get { return _gameObject.tag; } set { _gameObject.tag = value; } }
 
         internal override string GetName() { return _gameObject == null ? base.GetName() : _gameObject.name; }
         internal override void SetName(string value) { if (_gameObject == null) base.SetName(value); else _gameObject.name = value; }
 
-        public bool CompareTag(string tag) { return _gameObject.CompareTag(tag); }
         public T GetComponent<T>() { return _gameObject.GetComponent<T>(); }
-        public Component GetComponent(Type type) { return _gameObject.GetComponent(type); }
         public T[] GetComponents<T>() { return _gameObject.GetComponents<T>(); }
-        public T GetComponentInChildren<T>(bool includeInactive = false) { return _gameObject.GetComponentInChildren<T>(includeInactive); }
-        public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return _gameObject.GetComponentsInChildren<T>(includeInactive); }
+        public T GetComponentInChildren<T>() { return _gameObject.GetComponentInChildren<T>(); }
+        public T[] GetComponentsInChildren<T>() { return _gameObject.GetComponentsInChildren<T>(); }
         public T GetComponentInParent<T>() { return _gameObject.GetComponentInParent<T>(); }
         public void SendMessage(string methodName, object value = null) { _gameObject.SendMessage(methodName, value); }
         public void SendMessageUpwards(string methodName, object value = null) { _gameObject.SendMessageUpwards(methodName, value); }
@@ -89,8 +85,6 @@ namespace UnityEngine
                 if (value) Refresh(); else Disable();
             }
         }
-
-        public bool isActiveAndEnabled { get { return _enabled && _gameObject != null && _gameObject.activeInHierarchy; } }
 
         internal override bool IsEnabled() { return _enabled; }
     }

@@ -19,15 +19,11 @@ namespace UnityEngine
 
     public class AsyncOperation : YieldInstruction
     {
-        public bool isDone { get; internal set; } = true;
-        public float progress { get { return isDone ? 1f : 0f; } }
-        public bool allowSceneActivation { get; set; } = true;
     }
 
     public class AssetBundleRequest : AsyncOperation
     {
         public Object asset { get; internal set; }
-        public Object[] allAssets { get; internal set; }
     }
 
     public sealed class Coroutine : YieldInstruction
@@ -49,8 +45,6 @@ namespace UnityEngine
         {
             if (_done || _frame == Time.frameCount) return false;
             if (_wait is WaitForSeconds) return Time.time >= _resumeAt;
-            if (_wait is AsyncOperation) return ((AsyncOperation)_wait).isDone;
-            if (_wait is WWW) return ((WWW)_wait).isDone;
             if (_wait is Coroutine) return ((Coroutine)_wait)._done;
             return true;
         }

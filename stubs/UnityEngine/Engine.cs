@@ -49,7 +49,7 @@ namespace UnityEngine
         // Makes Input.GetButtonDown(button) true during the next frame.
         public static void Press(string button) { Input._pressed.Add(button); }
 
-        // Holds one finger at position (Began, then Moved/Stationary) or lifts it (Ended).
+        // Holds one finger at position, or lifts it.
         public static void Touch(Vector2 position) { Input._held = true; Input._position = position; }
         public static void Release() { Input._held = false; }
 

@@ -1,4 +1,4 @@
-// Stand-ins for Unity's FontStyle and SystemLanguage enums (the values the game names or supports).
+// Stand-ins for Unity's FontStyle and SystemLanguage enums (the values the game names or gets).
 namespace UnityEngine
 {
     public enum FontStyle
@@ -10,10 +10,5 @@ namespace UnityEngine
     public enum SystemLanguage
     {
         English,
-        French,
-        German,
-        Spanish,
-        Italian,
-        Russian,
     }
 }

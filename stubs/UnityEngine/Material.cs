@@ -11,10 +11,8 @@ namespace UnityEngine
         public Material(string name) { this.name = name; }
 
         public void SetFloat(string name, float value) { _floats[name] = value; }
-        public float GetFloat(string name) { float v; return _floats.TryGetValue(name, out v) ? v : 0f; }
 
         public void SetTexture(string name, Texture value) { _textures[name] = value; }
-        public Texture GetTexture(string name) { Texture t; return _textures.TryGetValue(name, out t) ? t : null; }
     }
 
     public class Shader : Object
@@ -25,7 +23,6 @@ namespace UnityEngine
         static Shader() { Engine.OnReset += () => { _floats.Clear(); _colors.Clear(); }; }
 
         public static void SetGlobalFloat(string name, float value) { _floats[name] = value; }
-        public static float GetGlobalFloat(string name) { float v; return _floats.TryGetValue(name, out v) ? v : 0f; }
 
         public static void SetGlobalColor(string name, Color value) { _colors[name] = value; }
         public static Color GetGlobalColor(string name) { Color c; return _colors.TryGetValue(name, out c) ? c : default(Color); }

@@ -23,7 +23,5 @@ namespace UnityEngine
         {
             return StartCoroutine((IEnumerator)Engine.Call(this, methodName));
         }
-
-        public void StopAllCoroutines() { Engine.StopCoroutines(this); }
     }
 }

@@ -35,8 +35,6 @@ namespace UnityEngine
         public override int GetHashCode() { return base.GetHashCode(); }
         public override string ToString() { return name + " (" + GetType().FullName + ")"; }
 
-        public static Object Instantiate(Object original) { return Instantiate<Object>(original); }
-
         public static T Instantiate<T>(T original) where T : Object
         {
             GameObject go = original as GameObject;

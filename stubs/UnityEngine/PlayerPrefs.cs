@@ -55,7 +55,5 @@ namespace UnityEngine
             Values.Clear();
             File.WriteAllText(FilePath, "{}");
         }
-
-        public static void Save() { }
     }
 }

@@ -104,7 +104,5 @@ namespace UnityEngine
             float n = (float)Math.Sqrt(q.x * q.x + q.y * q.y + q.z * q.z + q.w * q.w);
             return new Quaternion(q.x / n, q.y / n, q.z / n, q.w / n);
         }
-
-        public override string ToString() { return eulerAngles.ToString(); }
     }
 }

@@ -52,8 +52,6 @@ namespace UnityEngine
     {
         readonly byte[] _bytes;
 
-        public TextAsset(string text) : this(System.Text.Encoding.UTF8.GetBytes(text), "") { }
-
         internal TextAsset(byte[] bytes, string name)
         {
             _bytes = bytes;

@@ -1,13 +1,13 @@
 // Stand-in for Unity's SceneManagement: scenes are not shipped, so loading one only records it
-// (Engine.LoadedScenes, and the active scene for a single-mode load); no objects are loaded.
+// (Engine.LoadedScenes, and the active scene for LoadScene; an additive async load keeps the active
+// scene); no objects are loaded.
 namespace UnityEngine.SceneManagement
 {
-    public enum LoadSceneMode { Single, Additive }
+    public enum LoadSceneMode { Additive }
 
     public struct Scene
     {
         public string name { get; internal set; }
-        public int buildIndex { get; internal set; }
     }
 
     public static class SceneManager
@@ -16,22 +16,16 @@ namespace UnityEngine.SceneManagement
 
         public static Scene GetActiveScene() { return _active; }
 
-        public static void LoadScene(string sceneName) { Load(sceneName, -1, LoadSceneMode.Single); }
-        public static void LoadScene(int sceneBuildIndex) { Load(sceneBuildIndex.ToString(), sceneBuildIndex, LoadSceneMode.Single); }
-
-        public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode = LoadSceneMode.Single)
+        public static void LoadScene(string sceneName)
         {
-            Load(sceneName, -1, mode);
-            return new AsyncOperation();
+            Engine.LoadedScenes.Add(sceneName);
+            _active = new Scene { name = sceneName };
         }
 
-        static void Load(string name, int index, LoadSceneMode mode)
+        public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode)
         {
-            Engine.LoadedScenes.Add(name);
-            if (mode == LoadSceneMode.Single)
-            {
-                _active = new Scene { name = name, buildIndex = index };
-            }
+            Engine.LoadedScenes.Add(sceneName);
+            return new AsyncOperation();
         }
     }
 }

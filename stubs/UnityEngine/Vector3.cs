@@ -58,7 +58,5 @@ namespace UnityEngine
             }
             return result;
         }
-
-        public override string ToString() { return "(" + x + ", " + y + ", " + z + ")"; }
     }
 }

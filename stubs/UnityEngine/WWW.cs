@@ -1,4 +1,4 @@
-// Stand-in for Unity's WWW: a file:// URL is read at once (bytes, text, assetBundle, or error when
+// Stand-in for Unity's WWW: a file:// URL is read at once (its assetBundle, or an error when
 // missing); any other scheme answers an error, as there is no network here.
 using System;
 using System.IO;
@@ -8,12 +8,12 @@ namespace UnityEngine
     public class WWW : IDisposable
     {
         readonly string _url;
+        byte[] _bytes = new byte[0];
         AssetBundle _bundle;
 
         public WWW(string url)
         {
             _url = url;
-            bytes = new byte[0];
             if (!url.StartsWith("file://"))
             {
                 error = "No network: cannot load " + url;
@@ -21,22 +21,17 @@ namespace UnityEngine
             }
             // "file:///" + an absolute path gives four slashes, which Unity reads as one.
             string path = "/" + Uri.UnescapeDataString(url.Substring(7)).TrimStart('/');
-            if (File.Exists(path)) bytes = File.ReadAllBytes(path);
+            if (File.Exists(path)) _bytes = File.ReadAllBytes(path);
             else error = "Couldn't open file " + path;
         }
 
-        public string url { get { return _url; } }
-        public bool isDone { get { return true; } }
-        public float progress { get { return 1f; } }
         public string error { get; private set; }
-        public byte[] bytes { get; private set; }
-        public string text { get { return new StreamReader(new MemoryStream(bytes)).ReadToEnd(); } }
 
         public AssetBundle assetBundle
         {
             get
             {
-                if (_bundle == null && error == null) _bundle = AssetBundle.FromZip(bytes, Path.GetFileNameWithoutExtension(_url));
+                if (_bundle == null && error == null) _bundle = AssetBundle.FromZip(_bytes, Path.GetFileNameWithoutExtension(_url));
                 if (_bundle == null) Debug.LogError("The asset bundle '" + _url + "' can't be loaded.");
                 return _bundle;
             }
