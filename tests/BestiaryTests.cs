@@ -4,7 +4,7 @@ using System.IO.Compression;
 using System.Linq;
 using UnityEngine;
 using Xunit;
-using static MapTests;
+using static TestEnv;
 using State = UIController.State;
 
 // The bestiary menu, its list of things and the store, driven through the example's scene.

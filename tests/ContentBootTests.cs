@@ -21,12 +21,6 @@ public class ContentBootTests
         File.WriteAllText(Path.Combine(Bucket, key), text);
     }
 
-    static void Boot()
-    {
-        MainScene.Build();
-        for (int i = 0; i < 150; i++) Engine.Tick();
-    }
-
     [Theory]
     [InlineData("+1.1.2\n~1.1.2=1.0", "1.0", false, false, false)]
     [InlineData("+1.1.2\n+1.2.0\n~1.1.2=1.0", "1.0", false, true, false)]
@@ -38,7 +32,7 @@ public class ContentBootTests
         TestEnv.Fresh();
         PlayerPrefs.SetString("ConfigVersion", "0.9");
         if (settings != null) Put("android.txt", settings);
-        Boot();
+        TestEnv.Boot();
 
         ConfigParser config = ConfigParser.GetInstance();
         Assert.Equal(version, config.BundleVersion);
@@ -57,7 +51,7 @@ public class ContentBootTests
         Put("android.txt", "+1.1.2\n~1.1.2=1.0");
         Put("1.0/android/android.manifest", "# bundles\n~1.1.2\n+1.1.2\nname: ui\nName: Pic.HD\nname: pic.sd\nsize: 10\n");
         File.WriteAllText(Cache("_version.txt"), "name: ui\nname: old\n");
-        Boot();
+        TestEnv.Boot();
 
         VersionParser versions = GameObject.Find("CDN").GetComponent<VersionParser>();
         Assert.Equal(new[] { "ui", "old" }, versions.CachedDownloads);
@@ -75,7 +69,7 @@ public class ContentBootTests
         File.WriteAllText(Cache("_version.txt"), "name: keep\nname: ui_" + Md5A + "\n");
         File.WriteAllText(Cache("keep"), "kept");
         File.WriteAllText(Cache("ui_" + Md5A), "old");
-        Boot();
+        TestEnv.Boot();
 
         Assert.Equal("kept", File.ReadAllText(Cache("keep")));
         Assert.Equal("new", File.ReadAllText(Cache("ui_" + Md5B)));
@@ -95,7 +89,7 @@ public class ContentBootTests
         Put("1.0/android/android.manifest", "name: ui_" + Md5B + "\n");
         File.WriteAllText(Cache("_version.txt"), "name: ui_" + Md5A + "\n");
         File.WriteAllText(Cache("ui_" + Md5A), "old");
-        string log = ContentTests.Logged(Boot);
+        string log = ContentTests.Logged(TestEnv.Boot);
 
         Assert.Equal(4, log.Split('\n').Count(l => l.Contains("unable to download: ui_" + Md5B)));
         Assert.Equal(1, GameObject.Find("CDN").GetComponent<DownloadManager>().NumberOfFailedDownloads);
@@ -112,7 +106,7 @@ public class ContentBootTests
         TestEnv.Fresh();
         if (inBucket) Put("Localization.csv", "KEY,English\nSTR_CONTENT_TEST,Fetched");
         File.WriteAllText(Cache("Localization.csv"), "KEY,English\nSTR_CONTENT_TEST,Cached");
-        Boot();
+        TestEnv.Boot();
         State before = Now;
 
         LocalizationUpdater.StartDownloadLocalizationAsync();

@@ -242,7 +242,7 @@ public class DataTests
 	public void RestoredArmyIsOwnedAndItsWarlordTakesItsRegionsForFree()
 	{
 		TestEnv.Fresh();
-		MapTests.ToMainMenu();
+		TestEnv.ToMainMenu();
 		GameState gs = GameState.GetInstance();
 		MapManager map = MapManager.GetInstance();
 		Assert.False(gs.HasDLC("DLC_SANDKINGS"));
@@ -265,7 +265,7 @@ public class DataTests
 	public void RatePromptOpensOnTheMapOncePerVersionAfterFiveMissions()
 	{
 		TestEnv.Fresh();
-		MapTests.ToMainMenu();
+		TestEnv.ToMainMenu();
 		GameState gs = GameState.GetInstance();
 		gs.AdvanceStory("rat_lord");
 		gs.AdvanceStory("rat_lord");
@@ -273,8 +273,8 @@ public class DataTests
 		Assert.False(RateThisAppManager.ShouldShowPrompt());
 		gs.SetMissionForRegion(Regions.Id.EMPIRE, 1, 3);
 
-		MapTests.Click("Missions");
-		MapTests.Wait(2f);
+		TestEnv.Click("Missions");
+		TestEnv.Wait(2f);
 		Assert.NotNull(GameObject.Find("RateThisApp(Clone)"));
 		for (int i = 0; i < 5; i++) gs.SetMissionForRegion(Regions.Id.EMPIRE, 1, 3);
 		Assert.False(RateThisAppManager.ShouldShowPrompt());

@@ -3,40 +3,16 @@ using System.IO;
 using UnityEngine;
 using Xunit;
 using State = UIController.State;
+using static TestEnv;
 
 // The front end as a user drives it through the example's scene: frames, clicks and button presses.
 public class FrontEndTests
 {
-    static UIController UI { get { return UIController.GetInstance(); } }
-
-    static void Wait(float seconds)
-    {
-        for (float t = 0f; t < seconds; t += 1f / 30f) Engine.Tick(1f / 30f);
-    }
-
-    static void Click(string name)
-    {
-        GameObject.Find(name).SendMessage("OnClick");
-    }
-
     // Clicks, then waits for the fades out and in.
     static void Go(string name)
     {
         Click(name);
         Wait(2f);
-    }
-
-    static void Boot()
-    {
-        MainScene.Build();
-        Wait(5f);
-    }
-
-    static void ToMainMenu()
-    {
-        Boot();
-        Engine.Press("Submit");
-        Wait(1.2f);
     }
 
     // The open popup's title and the label of one of its buttons.

@@ -1,7 +1,7 @@
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
-using static MapTests;
+using static TestEnv;
 using State = UIController.State;
 
 // Playing a level through the example's scene: the map's first region, the HUD, pause and results.

@@ -2,30 +2,11 @@ using System.IO;
 using UnityEngine;
 using Xunit;
 using State = UIController.State;
+using static TestEnv;
 
-// The mission select map as a user drives it through the example's scene. Its helpers serve the
-// bestiary and level tests too.
+// The mission select map as a user drives it through the example's scene.
 public class MapTests
 {
-    internal static UIController UI => UIController.GetInstance();
-    internal static GameState Save => GameState.GetInstance();
-
-    internal static void Wait(float seconds)
-    {
-        for (float t = 0f; t < seconds; t += 1f / 30f) Engine.Tick(1f / 30f);
-    }
-
-    internal static void Click(string name) => GameObject.Find(name).SendMessage("OnClick");
-
-    // Boots the example's scene to the main menu.
-    internal static void ToMainMenu()
-    {
-        MainScene.Build();
-        Wait(5f);
-        Engine.Press("Submit");
-        Wait(1.5f);
-    }
-
     static ScreenMissionSelect Screen => Object.FindObjectOfType<ScreenMissionSelect>();
     static WorldMap Map => Screen.ScrollView.GetComponentInChildren<WorldMap>();
 
