@@ -34,6 +34,8 @@ public static class Program
             Run(words[0], arg);
             Console.WriteLine("UIController " + UIController.GetInstance().currentState + ", GameLogic " + GameLogic.GetInstance().currentState);
         }
+        // As an app ends, the engine sends OnApplicationQuit to every object once.
+        Engine.SendToAll("OnApplicationQuit");
         if (Engine.QuitRequested)
         {
             Console.WriteLine("The game quit.");

@@ -44,6 +44,12 @@ public class ScreenHUD : MonoBehaviour
         return oCurrency.spriteName;
     }
 
+    // A pause by focus loss does not come through ActionPause: the button follows every pause here.
+    private void Update()
+    {
+        oPause.gameObject.SetActive(!UIController.GetInstance().InPause());
+    }
+
     public void OnResume()
     {
         oPause.gameObject.SetActive(true);

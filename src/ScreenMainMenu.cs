@@ -5,6 +5,13 @@ using UnityEngine;
 /// </summary>
 public class ScreenMainMenu : ScreenBase
 {
+    // The Options screen may leave the tutorial hand on its Back; the menu's own Back leads elsewhere.
+    protected override void Start()
+    {
+        UIController.GetInstance().ClearTutorialPointer();
+        base.Start();
+    }
+
     private void ActionOptions()
     {
         TransitionForward("options");

@@ -97,6 +97,23 @@ public class FrontEndTests
         Assert.True(Engine.QuitRequested);
     }
 
+    // The example's commands name the player, then the game quits from the title's popup; the
+    // last command, a pause that would save too, is never run.
+    [Fact]
+    public void TheGamesQuitAsTheExampleEndsLeavesTheSavedGameWritten()
+    {
+        TestEnv.Fresh();
+        string commands = Path.Combine(Application.persistentDataPath, "commands.txt");
+        File.WriteAllLines(commands, new[] { "wait 5", "press Submit", "wait 1.5", "click Options", "wait 1.5", "click PlayerName",
+            "type Grom", "tick", "back", "wait 1.5", "click Back", "wait 1.5", "press Cancel", "tick", "click Yes", "pause 1" });
+        ContentTests.Logged(() => Program.Main(new[] { commands }));
+        Assert.True(Engine.QuitRequested);
+
+        Engine.Reset();
+        Boot();
+        Assert.Equal("Grom", Save.PlayerName);
+    }
+
     [Fact]
     public void EachMainMenuButtonReachesItsStateAndBackReturns()
     {

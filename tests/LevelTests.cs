@@ -94,6 +94,7 @@ public class LevelTests
         Assert.Equal(State.InPause, UI.currentState);
         Assert.Equal(0f, Time.timeScale);
         Assert.False(ambient.isPlaying);
+        Assert.False(HUD.oPause.gameObject.activeSelf);
 
         Click("Sound");
         Click("Music");
@@ -105,6 +106,7 @@ public class LevelTests
         Assert.Equal(State.InGame, UI.currentState);
         Assert.Equal(1f, Time.timeScale);
         Assert.True(ambient.isPlaying);
+        Assert.True(HUD.oPause.gameObject.activeSelf);
 
         Wheel.transform.position = new Vector3(500f, 20f, 0f);
         Click("PauseButton");
