@@ -10,6 +10,7 @@ public static class MainScene
 {
     public static void Build()
     {
+        Engine.SceneLoader = Load;
         foreach (Type manager in new Type[] { typeof(GameState), typeof(S3Manager), typeof(BundleManager), typeof(TutorialManager),
             typeof(MapManager), typeof(MissionManager), typeof(PurchaseManager), typeof(InputManager), typeof(GameLogic) })
         {
@@ -64,6 +65,16 @@ public static class MainScene
         ui.oWatermark = New("Watermark", root.transform, typeof(UILabel)).GetComponent<UILabel>();
         ui.DefaultSkybox = new Material("Default Skybox");
         root.SetActive(true);
+    }
+
+    // The Reboot scene starts the game over: every object goes and the main scene is built again.
+    static void Load(string scene)
+    {
+        if (scene == "Reboot")
+        {
+            Engine.DestroyAll();
+            Build();
+        }
     }
 
     static GameObject New(string name, Transform parent, params Type[] components)

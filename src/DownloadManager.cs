@@ -200,6 +200,8 @@ public class DownloadManager : MonoBehaviour
             if (numberOfFailedDownloads > 0)
             {
                 DebugLog("Offline with download failures");
+                // Goes on with the shipped localization, as when its bundle is missing.
+                FinalizeLocalization(false);
             }
         }
 
@@ -394,5 +396,6 @@ public class DownloadManager : MonoBehaviour
 
     private void WarnPlayerAboutDownloadFailure()
     {
+        UIController.GetInstance().LoadPopup("STR_DOWNLOAD_FAILED_TITLE", "STR_DOWNLOAD_FAILED_MESSAGE", "STR_YES", "STR_NO", GenPop.Type.RED, ErrorConfirmationCallback);
     }
 }

@@ -81,8 +81,12 @@ public class ContentBootTests
         Assert.NotEqual(State.InDownloadAssets, Now);
     }
 
-    [Fact]
-    public void MissingBundleIsTriedFourTimesThenTheCachedOneKept()
+    // Yes goes on to the title with the cached copy; No boots again, and the bundle, now in the
+    // bucket, is downloaded.
+    [Theory]
+    [InlineData("Yes")]
+    [InlineData("No")]
+    public void MissingBundleIsTriedFourTimesKeepsTheCachedOneAndAsksToGoOnOrRetry(string answer)
     {
         TestEnv.Fresh();
         Put("android.txt", "+1.1.2\n~1.1.2=1.0");
@@ -96,6 +100,15 @@ public class ContentBootTests
         Assert.Equal("old", File.ReadAllText(Cache("ui_" + Md5A)));
         Assert.Equal(new[] { "name: ui_" + Md5A }, File.ReadAllLines(Cache("_version.txt")));
         Assert.False(BundleManager.IsCompleteSet());
+        Assert.Equal("Download failed", GameObject.Find("GenPop(Clone)").GetComponent<GenPop>().oTitle.text);
+        Assert.Equal(State.InDownloadAssets, Now);
+
+        if (answer == "No") Put("1.0/android/ui_" + Md5B, "new");
+        TestEnv.Click(answer);
+        TestEnv.Wait(3f);
+        Assert.Equal(State.InTitle, Now);
+        Assert.Equal(answer == "No", Engine.LoadedScenes.Contains("Reboot"));
+        Assert.Equal(answer == "Yes" ? "ui_" + Md5A : "ui_" + Md5B, BundleManager.GetInstance().GetInfo("ui").Fileame);
     }
 
     [Theory]

@@ -24,6 +24,11 @@ namespace UnityEngine
         // Run at the end of Reset, for other stand-ins to clear their own static state.
         public static event Action OnReset;
 
+        // Set by the host: no scene ships, so at the end of the frame in which SceneManager.LoadScene
+        // asked for a scene, this gets its name and builds what the scene holds.
+        public static Action<string> SceneLoader;
+        internal static string _sceneToLoad;
+
         // Runs one frame: Start for new components, Update, coroutines, LateUpdate, then the
         // Destroy calls of the frame take effect.
         public static void Tick(float seconds = 1f / 30f)
@@ -44,6 +49,9 @@ namespace UnityEngine
                 _pendingDestroy.RemoveAt(0);
                 Object.DestroyImmediate(o);
             }
+            string scene = _sceneToLoad;
+            _sceneToLoad = null;
+            if (scene != null && SceneLoader != null) SceneLoader(scene);
         }
 
         // Makes Input.GetButtonDown(button) true during the next frame.
@@ -64,8 +72,8 @@ namespace UnityEngine
             foreach (GameObject go in _objects.ToArray()) go.SendMessage(message, arg);
         }
 
-        // Destroys every object and clears time, input, scenes and the quit flag.
-        public static void Reset()
+        // Destroys every object at once, as loading a scene does.
+        public static void DestroyAll()
         {
             foreach (GameObject go in _objects.ToArray())
             {
@@ -74,6 +82,13 @@ namespace UnityEngine
             _objects.Clear();
             _coroutines.Clear();
             _pendingDestroy.Clear();
+        }
+
+        // Destroys every object and clears time, input, scenes and the quit flag.
+        public static void Reset()
+        {
+            DestroyAll();
+            _sceneToLoad = null;
             QuitRequested = false;
             OpenedUrls.Clear();
             LoadedScenes.Clear();

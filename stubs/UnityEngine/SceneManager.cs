@@ -1,6 +1,6 @@
 // Stand-in for Unity's SceneManagement: scenes are not shipped, so loading one only records it
 // (Engine.LoadedScenes, and the active scene for LoadScene; an additive async load keeps the active
-// scene); no objects are loaded.
+// scene); no objects are loaded, but LoadScene hands the name to the host's Engine.SceneLoader.
 namespace UnityEngine.SceneManagement
 {
     public enum LoadSceneMode { Additive }
@@ -19,6 +19,7 @@ namespace UnityEngine.SceneManagement
         public static void LoadScene(string sceneName)
         {
             Engine.LoadedScenes.Add(sceneName);
+            Engine._sceneToLoad = sceneName;
             _active = new Scene { name = sceneName };
         }
 
