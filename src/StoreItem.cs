@@ -2,7 +2,7 @@ using UnityEngine;
 
 /// <summary>
 /// Store row of an army (a DLC bought once): its name, preview, promo and badge, what it brings,
-/// and whether it is free.
+/// and whether it is free. The row is named after its product, and a tap buys it.
 /// </summary>
 public class StoreItem : MonoBehaviour
 {
@@ -15,8 +15,12 @@ public class StoreItem : MonoBehaviour
     public UILabel oThings;
     public GameObject oFree;
 
+    private string _identifier;
+
     public void SetInfo(string key, string identifier, string preview, string promo, string badge, int numWarlords, int numEnvironments, int numThings, bool free)
     {
+        _identifier = identifier;
+        gameObject.name = identifier;
         oName.text = Localization.Get(key);
         oPreview.spriteName = preview;
 
@@ -28,6 +32,11 @@ public class StoreItem : MonoBehaviour
         oThings.text = numThings.ToString();
 
         oFree.SetActive(free);
+    }
+
+    private void ActionBuy()
+    {
+        PurchaseManager.GetInstance().Purchase(_identifier);
     }
 
     // A product without this text hides its label; the currency row uses it too.

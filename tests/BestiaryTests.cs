@@ -122,4 +122,31 @@ public class BestiaryTests
         Go("Store");
         Assert.Empty(GameObject.Find("Store(Clone)").GetComponentsInChildren<StoreItem>());
     }
+
+    // A tap buys its row's product: the billing stand-in refuses until the test makes it pay.
+    [Fact]
+    public void ATappedProductIsRefusedUnpaidAndGrantedAndSavedWhenPaid()
+    {
+        TestEnv.Fresh();
+        ToMainMenu();
+        Go("Store");
+        Click("DLC_SANDKINGS");
+        Assert.Equal("Purchase failed", GameObject.Find("GenPop(Clone)").GetComponent<GenPop>().oTitle.text);
+        Click("Yes");
+        Engine.Tick();
+        Assert.False(Save.HasDLC("DLC_SANDKINGS"));
+        Assert.Equal(0, Save.Currency);
+
+        Billing.SetPaying(true);
+        Click("DLC_SANDKINGS");
+        Click("WARPSTONE_2000");
+        Assert.Null(GameObject.Find("GenPop(Clone)"));
+
+        Engine.Reset();
+        ToMainMenu();
+        Assert.Equal(2200, Save.Currency);
+        Go("Store");
+        Assert.Null(GameObject.Find("DLC_SANDKINGS"));
+        Assert.NotNull(GameObject.Find("WARPSTONE_2000"));
+    }
 }

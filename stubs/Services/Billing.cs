@@ -1,14 +1,28 @@
-// Stand-in for the store's billing service: answers unpaid, no product owned. Only a test's own
-// call to SetOwnedProducts may make it answer otherwise.
+// Stand-in for the store's billing service: answers unpaid, no product owned and no purchase paid.
+// Only a test's own call to SetOwnedProducts or SetPaying may make it answer otherwise.
 using System.Collections.Generic;
 
 public static class Billing
 {
     private static List<string> _owned = new List<string>();
+    private static bool _paying = false;
 
     static Billing()
     {
-        UnityEngine.Engine.OnReset += () => _owned = new List<string>();
+        UnityEngine.Engine.OnReset += () => { _owned = new List<string>(); _paying = false; };
+    }
+
+    /// <summary>
+    /// Asks the store to buy a product; true when it was paid.
+    /// </summary>
+    public static bool Purchase(string identifier)
+    {
+        return _paying;
+    }
+
+    public static void SetPaying(bool paying)
+    {
+        _paying = paying;
     }
 
     /// <summary>
