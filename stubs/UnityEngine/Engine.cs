@@ -72,7 +72,7 @@ namespace UnityEngine
             foreach (GameObject go in _objects.ToArray()) go.SendMessage(message, arg);
         }
 
-        // Destroys every object at once, as loading a scene does.
+        // Destroys every object at once, for a host that loads a scene in place of the running one.
         public static void DestroyAll()
         {
             foreach (GameObject go in _objects.ToArray())
