@@ -27,11 +27,11 @@ public class BundleManager : BaseManager
 
     protected void Awake()
     {
-        // A second instance destroys its GameObject, but _instance is still set to the newer
-        // component below.
+        // A second instance destroys its GameObject and leaves _instance to the first.
         if (_instance != null && _instance != this)
         {
             Destroy(this.gameObject);
+            return;
         }
 
         _instance = this;
@@ -154,6 +154,11 @@ public class BundleManager : BaseManager
 
     public int RequestSceneAsync(string bundle, string scene, RequestSuccess success, RequestFailure failure)
     {
+        if (failure == null)
+        {
+            failure = new RequestFailure(IgnoreFailure);
+        }
+
         if (string.IsNullOrEmpty(bundle))
         {
             failure(-1, bundle, scene, "Incorrect bundle (null of empty)");
@@ -183,6 +188,11 @@ public class BundleManager : BaseManager
     /// </summary>
     public int RequestAsync(string path, Type type, RequestSuccess success, RequestFailure failure, bool scene = false, bool loadAll = false)
     {
+        if (failure == null)
+        {
+            failure = new RequestFailure(IgnoreFailure);
+        }
+
         if (path.LastIndexOf('/') == -1)
         {
             failure(-1, string.Empty, path, "Unable to extract bundle from path (missing /)");
@@ -240,8 +250,9 @@ public class BundleManager : BaseManager
     private static int _requestId = 0;
 
     /// <summary>
-    /// The first requester of a bundle downloads it; later ones wait on the downloading flag. Every
-    /// exit path after IncrementRefCount must call DecrementRefCountAndFinalize exactly once.
+    /// The first requester of a bundle downloads it unless it is still loaded; later ones wait on the
+    /// downloading flag. Every exit path after IncrementRefCount must call DecrementRefCountAndFinalize
+    /// exactly once.
     /// </summary>
     private IEnumerator RequestCoroutine(int requestId, string bundle, string file, Type type, RequestSuccess success, RequestFailure failure, bool scene, bool loadAll)
     {
@@ -288,7 +299,7 @@ public class BundleManager : BaseManager
                 yield return new WaitForSeconds(0.1f);
             }
         }
-        else
+        else if (info.bundle == null)
         {
             string url = info.GetFullURL();
             Debug.Log("ref count is 1 for " + url);
@@ -306,6 +317,7 @@ public class BundleManager : BaseManager
             if (URLManager.CheckForError(www, url) == true)
             {
                 Debug.Log("ERROR in WWW");
+                www.Dispose();
                 DecrementRefCountAndFinalize(info, loadAll);
                 // Cleared on failure too, otherwise waiting requests would poll until the timeout.
                 info.downloading = false;

@@ -83,6 +83,7 @@ public class ConfigParser : MonoBehaviour
         if (_instance != null && _instance != this)
         {
             Destroy(this.gameObject);
+            return;
         }
 
         _instance = this;

@@ -107,8 +107,8 @@ public class DownloadManager : MonoBehaviour
         numberOfConcurrentDownloads = 0;
         currentDownloadIndex = 0;
         
-        // The index only advances in the success branch of AmazonCallback, so with MaxDownloads of
-        // 1 the next file starts only after the current one is saved.
+        // The index advances once AmazonCallback has saved a file or given it up, so with MaxDownloads
+        // of 1 the next file starts only after the current one is done.
         while (currentDownloadIndex < downloads.Count)
         {
             if (numberOfConcurrentDownloads >= MaxDownloads)
@@ -276,6 +276,7 @@ public class DownloadManager : MonoBehaviour
                 byte[] data = reader.ReadBytes(length);
                 writer.Write(data, 0, length);
                 fileStream.Close();
+                reader.Close();
 
                 if (File.Exists(path))
                 {
@@ -313,6 +314,9 @@ public class DownloadManager : MonoBehaviour
                 {
                     reqs.Remove(req);
                     numberOfFailedDownloads += 1;
+                    numberOfPendingDownloads--;
+                    numberOfConcurrentDownloads--;
+                    currentDownloadIndex++;
 
                     // If a song failed to download then we don't inform the user about that.. we just
                     // retore the old version
@@ -331,7 +335,7 @@ public class DownloadManager : MonoBehaviour
                         }
                     }
 
-                    if(reqs.Count == 0)
+                    if(numberOfPendingDownloads == 0)
                     {
                         FinalizeDownloads(true);
                     }

@@ -71,6 +71,7 @@ public class GameLogic: FiniteStateMachine<GameLogic.State>
         if (_instance != null && _instance != this)
         {
             Destroy(gameObject);
+            return;
         }
         _instance = this;
     }
@@ -304,6 +305,7 @@ public class GameLogic: FiniteStateMachine<GameLogic.State>
         {
             _progress.progress++;
             // Shows the banner at once, without a progress bar.
+            _showMission = true;
             UpdateMission(false);
         }
     }

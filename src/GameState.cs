@@ -528,6 +528,7 @@ public class GameState : BaseManager
         if (_instance != null && _instance != this)
         {
             Destroy(gameObject);
+            return;
         }
         _instance = this;
     }
@@ -664,6 +665,7 @@ public class GameState : BaseManager
             // Open the stream and read it back.
             TextReader tr = new StreamReader(fullPath);
             text = tr.ReadToEnd();
+            tr.Close();
         }
 
         // fallback to resources folder if not found elsewhere

@@ -20,6 +20,7 @@ public class MainObjectPool : ObjectPool
         if (_instance != null && _instance != this)
         {
             Destroy(gameObject);
+            return;
         }
         _instance = this;
     }

@@ -31,6 +31,7 @@ public class MapManager : BaseManager
         if (_instance != null && _instance != this)
         {
             Destroy(gameObject);
+            return;
         }
         _instance = this;
     }

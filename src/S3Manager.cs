@@ -37,12 +37,12 @@ public class S3Manager : BaseManager
     public static S3Manager GetInstance() { return _instance; }
 
     /// <summary>
-    /// Singleton guard: a second S3Manager destroys its own GameObject, yet the assignment below
-    /// still runs and points the instance at the newer component.
+    /// Singleton guard: a second S3Manager destroys its own GameObject and leaves the instance as it
+    /// was.
     /// </summary>
     protected void Awake()
 	{
-        if ( _instance != null && _instance != this ) Destroy( this.gameObject );
+        if ( _instance != null && _instance != this ) { Destroy( this.gameObject ); return; }
         _instance = this;
     }
 

@@ -200,7 +200,7 @@ public class ScreenResults : ScreenBase
 		
 		// *****
 
-		_currencyBefore = (GameState.GetInstance().Currency - GameLogic.GetInstance().GetCurrency());
+		_currencyBefore = (GameState.GetInstance().Currency - (GameLogic.GetInstance() != null ? GameLogic.GetInstance().GetCurrency() : 0));
 		oWarpstoneTotal.text = Utils.FormatLargeInteger(_currencyBefore);
 
 		// *****
@@ -450,7 +450,10 @@ public class ScreenResults : ScreenBase
 		// Restores normal time before leaving so the next scene does not start paused.
 		Time.timeScale = 1f;
 		
-		GameLogic.GetInstance().Stop();
+		if(GameLogic.GetInstance() != null)
+		{
+			GameLogic.GetInstance().Stop();
+		}
 
 		UIController.GetInstance().FadeToBlack(FinishAnimatingOut, true);
 	}
@@ -969,7 +972,7 @@ public class ScreenResults : ScreenBase
 			if(!AchievementsAndLeaderboards.SignedInToGameServices())
 			{
 				oNoLeaderboard.text = Localization.Get("STR_NO_LEADERBOARD_GOOGLEPLAY");
-			}else if(!l.isValid)
+			}else if(l.isDone && !l.isValid)
 			{
 				oNoLeaderboard.text = Localization.Get("STR_NO_LEADERBOARD_ERROR");
 			}else if(!l.isDone)

@@ -47,6 +47,8 @@ public class ScreenThings : ScreenBase
     private GameObject spawnAgo;
     private string spawnB;
     private GameObject spawnBgo;
+    // Id of the latest load for the selected thing; a load asked for before it is dropped.
+    private int _thingRequest;
 
 
     // Tutorial Stuff
@@ -289,7 +291,7 @@ public class ScreenThings : ScreenBase
 
         if(!string.IsNullOrEmpty(info.Bundle))
         {
-            BundleManager.GetInstance().RequestAsync(info.Bundle, info.Prefab, typeof(GameObject), AssetsSuccess, AssetsFailure);
+            _thingRequest = BundleManager.GetInstance().RequestAsync(info.Bundle, info.Prefab, typeof(GameObject), AssetsSuccess, AssetsFailure);
         }
         else
         {
@@ -302,6 +304,7 @@ public class ScreenThings : ScreenBase
 
             // Resources loads finish at once, so they go through the same success path as bundle
             // loads; a null bundle marks the spawners as already present in the prefab.
+            _thingRequest = 0;
             AssetsSuccess(0, null, info.Prefab, g);
         }
 
@@ -319,6 +322,9 @@ public class ScreenThings : ScreenBase
     void AssetsSuccess(int id, string bundle, string file, UnityEngine.Object asset)
     {
         Debug.Log("Assets load is successful for " + file);
+
+        if(id != _thingRequest)
+            return; // Another thing was selected since
 
         GameObject go = asset as GameObject;
 
@@ -368,9 +374,9 @@ public class ScreenThings : ScreenBase
                         spawnB = so.Spawners[1].oPrefab.name;
                     }
 
-                    // The two spawner prefabs are fetched in sequence: Spawn1Success requests the
-                    // second and Spawn2Success spawns once both are set.
-                    BundleManager.GetInstance().RequestAsync(bundle, spawnA, typeof(GameObject), Spawn1Success, AssetsFailure);
+                    // The spawner prefabs are fetched in sequence: Spawn1Success requests the
+                    // second, if any, and the last one spawns once all are set.
+                    _thingRequest = BundleManager.GetInstance().RequestAsync(bundle, spawnA, typeof(GameObject), Spawn1Success, AssetsFailure);
                 }
             }
         }    
@@ -383,18 +389,31 @@ public class ScreenThings : ScreenBase
 
     void Spawn1Success(int id, string bundle, string file, UnityEngine.Object asset)
     {
+        if(id != _thingRequest)
+            return; // Another thing was selected since
+
         spawnAgo = asset as GameObject;
 
         ObjectSpawn so = _currentThing.GetComponent<ObjectSpawn>();
 
         so.Spawners[0].oPrefab = spawnAgo;
 
-        BundleManager.GetInstance().RequestAsync(bundle, spawnB, typeof(GameObject), Spawn2Success, AssetsFailure);
+        if(so.Spawners.Length > 1)
+        {
+            _thingRequest = BundleManager.GetInstance().RequestAsync(bundle, spawnB, typeof(GameObject), Spawn2Success, AssetsFailure);
+        }
+        else
+        {
+            so.SpawnObjects(null, true);
+        }
     }
 
 
     void Spawn2Success(int id, string bundle, string file, UnityEngine.Object asset)
     {
+        if(id != _thingRequest)
+            return; // Another thing was selected since
+
         spawnBgo = asset as GameObject;
 
         ObjectSpawn so = _currentThing.GetComponent<ObjectSpawn>();
@@ -419,7 +438,10 @@ public class ScreenThings : ScreenBase
     {
         int num = GetNumKills(info.Id);
 
-        _currentThing.gameObject.SetActive(true);
+        if(_currentThing != null)
+        {
+            _currentThing.gameObject.SetActive(true);
+        }
 
         oThingName.text = Localization.Get(info.Name);
         oActualName.text = "( " + Localization.Get(info.DescriptionForStandaloneUse) + " )";
@@ -459,7 +481,7 @@ public class ScreenThings : ScreenBase
         {
             _timer = Time.time + DELAY;
         }
-        else if(TutorialManager.GetInstance().PointToExitThings() && _timer < Time.time)
+        else if(TutorialManager.GetInstance().PointToExitThings() && _timer > 0f && _timer < Time.time)
         {
             _timer = -1f; // disable this
 

@@ -81,7 +81,10 @@ public class ScreenTitle : ScreenBase
     protected override void OnDestroy()
     {
         // Undoes the hidden currency bar and exit-to-home allowed in Start.
-        UIController.GetInstance().SetCurrencyBar(true);
+        if(UIController.GetInstance() != null)
+        {
+            UIController.GetInstance().SetCurrencyBar(true);
+        }
 
         InputManager.AllowExitToHome(false);
 

@@ -92,14 +92,14 @@ public class UIController : FiniteStateMachine<UIController.State>
     private static OneSignal.NotificationOpened aso = null;
 
     /// <summary>
-    /// Keeps one instance. A duplicate's GameObject is destroyed, but _instance is still reassigned
-    /// to the duplicate afterwards.
+    /// Keeps one instance. A duplicate's GameObject is destroyed and _instance keeps the first.
     /// </summary>
     protected void Awake()
     {
         if (_instance != null && _instance != this)
         {
             Destroy(this.gameObject);
+            return;
         }
 
         _instance = this;
@@ -1457,6 +1457,7 @@ public class UIController : FiniteStateMachine<UIController.State>
     public bool InFrontend()
     {
         return
+            State.InRestartGame != currentState &&
             State.InGame != currentState &&
             State.InPause != currentState &&
             State.InResults != currentState &&

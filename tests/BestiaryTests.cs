@@ -58,7 +58,10 @@ public class BestiaryTests
                     "\"Spawners\": [{\"oPrefab\": \"/zombie_arm\"}, {\"oPrefab\": \"/zombie_head\"}]}], " +
                     "\"children\": [{\"name\": \"zombie_arm\", \"active\": false}, {\"name\": \"zombie_head\", \"active\": false}]}",
                 "zombie_arm", "{\"name\": \"zombie_arm\", \"children\": [{\"name\": \"Bundled arm\"}]}",
-                "zombie_head", "{\"name\": \"zombie_head\", \"children\": [{\"name\": \"Bundled head\"}]}" };
+                "zombie_head", "{\"name\": \"zombie_head\", \"children\": [{\"name\": \"Bundled head\"}]}",
+                "skeleton", "{\"name\": \"skeleton\", \"components\": [{\"type\": \"ThingTracker\"}, {\"type\": \"ObjectSpawn\", " +
+                    "\"Spawners\": [{\"oPrefab\": \"/skeleton_bone\"}]}], \"children\": [{\"name\": \"skeleton_bone\", \"active\": false}]}",
+                "skeleton_bone", "{\"name\": \"skeleton_bone\", \"children\": [{\"name\": \"Bundled bone\"}]}" };
             for (int i = 0; i < entries.Length; i += 2)
             {
                 using (StreamWriter w = new StreamWriter(zip.CreateEntry(entries[i] + ".prefab").Open())) w.Write(entries[i + 1]);
@@ -93,6 +96,11 @@ public class BestiaryTests
         Go("Dead");
         Assert.Equal("??????|(???)|???", Shown());
         Assert.Equal(Color.black, Shader.GetGlobalColor("_EnvironmentColor"));
+        // A thing chosen while a bundled one still loads keeps the display to itself.
+        Click("Thing 2");
+        Click("Thing 1");
+        Wait(0.5f);
+        Assert.Equal(new[] { "skeleton(Clone)" }, Models());
         Click("Thing 2");
         Wait(0.5f);
         Assert.Equal("Zombie|( Walking corpse )|2 kills", Shown());
@@ -100,6 +108,20 @@ public class BestiaryTests
         Transform zombie = Things.oDisplayBase.transform.Find("zombie(Clone)");
         Assert.NotNull(zombie.Find("zombie_arm(Clone)/Bundled arm"));
         Assert.NotNull(zombie.Find("zombie_head(Clone)/Bundled head"));
+
+        // Saved data that lists a bundled thing first, and one with a single spawner.
+        global::Things data = global::Things.Load();
+        data.list = data.list.OrderBy(t => t.Id != "zombie").ToArray();
+        data.list.First(t => t.Id == "skeleton").Bundle = "things";
+        data.list.First(t => t.Id == "skeleton").Prefab = "skeleton";
+        Directory.CreateDirectory(Path.Combine(Application.persistentDataPath, "Game"));
+        File.WriteAllText(Path.Combine(Application.persistentDataPath, "Game", "Things"), Newtonsoft.Json.JsonConvert.SerializeObject(data));
+        Go("Back");
+        Go("Dead");
+        Assert.Equal("Zombie|( Walking corpse )|2 kills", Shown());
+        Click("Thing 2");
+        Wait(0.5f);
+        Assert.NotNull(Things.oDisplayBase.transform.Find("skeleton(Clone)/skeleton_bone(Clone)/Bundled bone"));
     }
 
     [Fact]

@@ -81,8 +81,8 @@ public class ContentBootTests
         Assert.NotEqual(State.InDownloadAssets, Now);
     }
 
-    // Yes goes on to the title with the cached copy; No boots again, and the bundle, now in the
-    // bucket, is downloaded.
+    // The next bundle in the list is still downloaded. Yes goes on to the title with the cached
+    // copy; No boots again, and the bundle, now in the bucket, is downloaded.
     [Theory]
     [InlineData("Yes")]
     [InlineData("No")]
@@ -90,7 +90,8 @@ public class ContentBootTests
     {
         TestEnv.Fresh();
         Put("android.txt", "+1.1.2\n~1.1.2=1.0");
-        Put("1.0/android/android.manifest", "name: ui_" + Md5B + "\n");
+        Put("1.0/android/android.manifest", "name: ui_" + Md5B + "\nname: maps_" + Md5A + "\n");
+        Put("1.0/android/maps_" + Md5A, "maps");
         File.WriteAllText(Cache("_version.txt"), "name: ui_" + Md5A + "\n");
         File.WriteAllText(Cache("ui_" + Md5A), "old");
         string log = ContentTests.Logged(TestEnv.Boot);
@@ -98,7 +99,8 @@ public class ContentBootTests
         Assert.Equal(4, log.Split('\n').Count(l => l.Contains("unable to download: ui_" + Md5B)));
         Assert.Equal(1, GameObject.Find("CDN").GetComponent<DownloadManager>().NumberOfFailedDownloads);
         Assert.Equal("old", File.ReadAllText(Cache("ui_" + Md5A)));
-        Assert.Equal(new[] { "name: ui_" + Md5A }, File.ReadAllLines(Cache("_version.txt")));
+        Assert.Equal("maps", File.ReadAllText(Cache("maps_" + Md5A)));
+        Assert.Equal(new[] { "name: ui_" + Md5A, "name: maps_" + Md5A }, File.ReadAllLines(Cache("_version.txt")));
         Assert.False(BundleManager.IsCompleteSet());
         Assert.Equal("Download failed", GameObject.Find("GenPop(Clone)").GetComponent<GenPop>().oTitle.text);
         Assert.Equal(State.InDownloadAssets, Now);

@@ -70,6 +70,13 @@ public class ContentTests
         Assert.Equal("ui/:none", got[all]);
         Assert.Equal("ui/Level1:none", got[scene]);
         Assert.Contains("Level1", Engine.LoadedScenes);
+
+        // A bundle that a load of all its assets keeps loaded serves the next request as it is.
+        bundles.RequestAllAsync("ui", ok, fail);
+        Ticks(5);
+        int again = bundles.RequestAsync("ui", "notes", typeof(TextAsset), ok, fail);
+        Ticks(5);
+        Assert.Equal("ui/notes:hello", got[again]);
     }
 
     [Fact]

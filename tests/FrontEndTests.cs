@@ -49,6 +49,16 @@ public class FrontEndTests
         Assert.Equal(new double[] { 2, 5, 9 }, days);
         Assert.True(Tenjin.getInstance("YOUR_TENJIN_API_KEY").connects > 0);
         Assert.NotNull(OneSignal.initialized);
+
+        // A second copy of a singleton, as a scene holding it loads again, leaves the first in charge.
+        foreach (System.Type type in new[] { typeof(BundleManager), typeof(ConfigParser), typeof(GameLogic), typeof(GameState),
+            typeof(MapManager), typeof(S3Manager), typeof(UIController), typeof(MainObjectPool), typeof(Player) })
+        {
+            object first = type.GetMethod("GetInstance").Invoke(null, null);
+            new GameObject("Again").AddComponent(type);
+            Engine.Tick();
+            Assert.Same(first, type.GetMethod("GetInstance").Invoke(null, null));
+        }
     }
 
     [Theory]

@@ -238,12 +238,12 @@ public class LevelTests
         Engine.Tick();
         Assert.True(Progress.done && HUD.oBannerDone.activeSelf);
 
-        // The fifth play shows the done banner at once, without a progress bar.
+        // Each play shows the banner at once, without a progress bar; the fifth shows it done.
         Switch(5);
         Game.RecordFever();
         for (int i = 0; i < 4; i++) Game.RecordPlay();
         Assert.Equal(4, Progress.progress);
-        Assert.False(HUD.oBanner.activeSelf);
+        Assert.True(HUD.oBanner.activeSelf && !HUD.oBannerDone.activeSelf && !HUD.oProgress.gameObject.activeSelf);
         Game.RecordPlay();
         Assert.True(HUD.oBannerDone.activeSelf && !HUD.oProgress.gameObject.activeSelf);
 

@@ -1,6 +1,7 @@
 // Stand-in for Unity's AssetBundle: a zip archive, one entry an asset; "<name>.prefab" gives a prefab
 // GameObject, any other entry a TextAsset. Assets are found by name without extension, ignoring case.
-// Requests finish at once.
+// Requests finish at once. As in Unity, a bundle file still loaded can't be loaded again until Unload,
+// which also makes the bundle equal null.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -14,9 +15,11 @@ namespace UnityEngine
     public class AssetBundle : Object
     {
         readonly List<Object> _assets = new List<Object>();
+        internal static readonly HashSet<string> _loaded = new HashSet<string>();
 
         internal static AssetBundle FromZip(byte[] bytes, string name)
         {
+            if (_loaded.Contains(name)) return null;
             AssetBundle bundle = new AssetBundle();
             bundle.name = name;
             try
@@ -38,6 +41,7 @@ namespace UnityEngine
             {
                 return null;
             }
+            _loaded.Add(name);
             return bundle;
         }
 
@@ -48,6 +52,10 @@ namespace UnityEngine
 
         public AssetBundleRequest LoadAllAssetsAsync() { return new AssetBundleRequest { asset = _assets.FirstOrDefault() }; }
 
-        public void Unload(bool unloadAllLoadedObjects) { }
+        public void Unload(bool unloadAllLoadedObjects)
+        {
+            _loaded.Remove(name);
+            _destroyed = true;
+        }
     }
 }

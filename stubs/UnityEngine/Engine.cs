@@ -84,7 +84,7 @@ namespace UnityEngine
             _pendingDestroy.Clear();
         }
 
-        // Destroys every object and clears time, input, scenes and the quit flag.
+        // Destroys every object and clears time, input, scenes, loaded bundles and the quit flag.
         public static void Reset()
         {
             DestroyAll();
@@ -99,6 +99,7 @@ namespace UnityEngine
             Screen.height = 720;
             SceneManagement.SceneManager._active = new SceneManagement.Scene();
             Resources._cache.Clear();
+            AssetBundle._loaded.Clear();
             PlayerPrefs._loadedFrom = null;
             if (OnReset != null) OnReset();
         }
