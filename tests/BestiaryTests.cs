@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.IO;
-using System.IO.Compression;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -51,22 +50,15 @@ public class BestiaryTests
     public void ListShowsKillsSwapsModelsTurnsByDragAndLoadsBundledThings()
     {
         TestEnv.Fresh();
-        using (ZipArchive zip = ZipFile.Open(Path.Combine(Application.persistentDataPath, "things"), ZipArchiveMode.Create))
-        {
-            string[] entries = {
-                "zombie", "{\"name\": \"zombie\", \"components\": [{\"type\": \"ThingTracker\", \"OrthoSize\": 1.5}, {\"type\": \"ObjectSpawn\", " +
-                    "\"Spawners\": [{\"oPrefab\": \"/zombie_arm\"}, {\"oPrefab\": \"/zombie_head\"}]}], " +
-                    "\"children\": [{\"name\": \"zombie_arm\", \"active\": false}, {\"name\": \"zombie_head\", \"active\": false}]}",
-                "zombie_arm", "{\"name\": \"zombie_arm\", \"children\": [{\"name\": \"Bundled arm\"}]}",
-                "zombie_head", "{\"name\": \"zombie_head\", \"children\": [{\"name\": \"Bundled head\"}]}",
-                "skeleton", "{\"name\": \"skeleton\", \"components\": [{\"type\": \"ThingTracker\"}, {\"type\": \"ObjectSpawn\", " +
-                    "\"Spawners\": [{\"oPrefab\": \"/skeleton_bone\"}]}], \"children\": [{\"name\": \"skeleton_bone\", \"active\": false}]}",
-                "skeleton_bone", "{\"name\": \"skeleton_bone\", \"children\": [{\"name\": \"Bundled bone\"}]}" };
-            for (int i = 0; i < entries.Length; i += 2)
-            {
-                using (StreamWriter w = new StreamWriter(zip.CreateEntry(entries[i] + ".prefab").Open())) w.Write(entries[i + 1]);
-            }
-        }
+        ContentTests.Zip(Path.Combine(Application.persistentDataPath, "things"),
+            "zombie.prefab", "{\"name\": \"zombie\", \"components\": [{\"type\": \"ThingTracker\", \"OrthoSize\": 1.5}, {\"type\": \"ObjectSpawn\", " +
+                "\"Spawners\": [{\"oPrefab\": \"/zombie_arm\"}, {\"oPrefab\": \"/zombie_head\"}]}], " +
+                "\"children\": [{\"name\": \"zombie_arm\", \"active\": false}, {\"name\": \"zombie_head\", \"active\": false}]}",
+            "zombie_arm.prefab", "{\"name\": \"zombie_arm\", \"children\": [{\"name\": \"Bundled arm\"}]}",
+            "zombie_head.prefab", "{\"name\": \"zombie_head\", \"children\": [{\"name\": \"Bundled head\"}]}",
+            "skeleton.prefab", "{\"name\": \"skeleton\", \"components\": [{\"type\": \"ThingTracker\"}, {\"type\": \"ObjectSpawn\", " +
+                "\"Spawners\": [{\"oPrefab\": \"/skeleton_bone\"}]}], \"children\": [{\"name\": \"skeleton_bone\", \"active\": false}]}",
+            "skeleton_bone.prefab", "{\"name\": \"skeleton_bone\", \"children\": [{\"name\": \"Bundled bone\"}]}");
         File.WriteAllText(Path.Combine(Application.persistentDataPath, "_version.txt"), "name: things\n");
         ToMainMenu();
         Save.RecordKills(new Dictionary<string, int> { { "ratgrunt", 1 }, { "ratbrute", 3 }, { "zombie", 2 } });

@@ -25,20 +25,10 @@ public class FrontEndTests
     public void BootWithEmptyS3GoesThroughTheStartStatesToTheTitle()
     {
         TestEnv.Fresh();
-        StringWriter log = new StringWriter();
-        TextWriter stdout = System.Console.Out;
-        System.Console.SetOut(log);
-        try
-        {
-            Boot();
-        }
-        finally
-        {
-            System.Console.SetOut(stdout);
-        }
+        string log = ContentTests.Logged(Boot);
 
         List<string> states = new List<string>();
-        foreach (string line in log.ToString().Split('\n'))
+        foreach (string line in log.Split('\n'))
         {
             if (line.StartsWith("[Log] UI Root state ")) states.Add(line.Substring(20).Trim());
         }
