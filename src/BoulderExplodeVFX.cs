@@ -10,8 +10,8 @@ public class BoulderExplodeVFX : MonoBehaviour
 
 	public void RefreshRockColors()
     {
-        ParticleSystem.MainModule m;
-        ParticleSystem.MinMaxGradient x;
+        ParticleSystem.MainModule main;
+        ParticleSystem.MinMaxGradient gradient;
         // Each factor darkens the shared tint; alpha is reset to 1 because scaling would also
         // scale it.
         Color rocksBackColor = Tint * 0.78f;
@@ -21,23 +21,23 @@ public class BoulderExplodeVFX : MonoBehaviour
         smallColor.a = 1.0f;
         rocksFrontColor.a = 1.0f;
          
-        m = oBigRocks.main;
-        x = m.startColor;
-        x.colorMin = rocksBackColor;
-        x.colorMax = rocksFrontColor;
+        main = oBigRocks.main;
+        gradient = main.startColor;
+        gradient.colorMin = rocksBackColor;
+        gradient.colorMax = rocksFrontColor;
         // MainModule and the gradient are structs, so the changed copy has to be assigned back.
-        m.startColor = x;
+        main.startColor = gradient;
          
-        m = oSmallRocks.main;
-        x = m.startColor;
-        x.colorMin = rocksBackColor;
-        x.colorMax = rocksFrontColor;
-        m.startColor = x;
+        main = oSmallRocks.main;
+        gradient = main.startColor;
+        gradient.colorMin = rocksBackColor;
+        gradient.colorMax = rocksFrontColor;
+        main.startColor = gradient;
          
-        m = oSmallerRocks.main;
-        x = m.startColor;
-        x.colorMin = smallColor;
-        x.colorMax = rocksFrontColor;
-        m.startColor = x;
+        main = oSmallerRocks.main;
+        gradient = main.startColor;
+        gradient.colorMin = smallColor;
+        gradient.colorMax = rocksFrontColor;
+        main.startColor = gradient;
     }
 }

@@ -6,7 +6,7 @@ using UnityEngine;
 /// </summary>
 public class BundleInfo
 {
-    public string Fileame;
+    public string Filename;
     public AssetBundle bundle = null;
     public bool downloading = false;
 
@@ -14,7 +14,7 @@ public class BundleInfo
 
     public BundleInfo(string filename)
     {
-        Fileame = filename;
+        Filename = filename;
     }
 
     public int RefCount
@@ -27,7 +27,7 @@ public class BundleInfo
     /// </summary>
     public void Overwrite(string filename)
     {
-        Fileame = filename;
+        Filename = filename;
     }
 
     public void IncrementRefCount()
@@ -46,6 +46,6 @@ public class BundleInfo
     /// </summary>
     public string GetFullURL()
     {
-        return URLManager.GetCacheURLForWWW() + Fileame;
+        return URLManager.GetCacheURLForWWW() + Filename;
     }
 }

@@ -106,7 +106,7 @@ public class BundleManager : BaseManager
         bool found = Bundles.TryGetValue(key, out info);
         if (found == true)
         {
-            if (info.Fileame == filename)
+            if (info.Filename == filename)
             {
                 // It's the same bundle do nothing
                 return;

@@ -207,15 +207,15 @@ public class ConfigParser : MonoBehaviour
         // Lower-cased before matching, so keys compare without regard to case.
         string[] lines = text.ToLower().Split('\n');
 
-        foreach (var line1 in lines)
+        foreach (var rawLine in lines)
         {
-            string line = line1;
+            string line = rawLine;
             if (null == line)
             {
                 continue;
             }
             Debug.Log(line);
-            line = line1.Trim();
+            line = rawLine.Trim();
             line = line.TrimEnd('\r');
 
             // Blank line

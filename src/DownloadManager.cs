@@ -27,7 +27,7 @@ public class DownloadManager : MonoBehaviour
     private List<string> downloads;
     private List<string> local;
     private List<string> unmodifiedCached;
-    private List<refCountReq>    reqs;
+    private List<DownloadRequest>    reqs;
 
     public DownloadManager()
     {
@@ -84,7 +84,7 @@ public class DownloadManager : MonoBehaviour
         deletes = new List<string>(cached);
         local = new List<string>();
 
-        reqs = new List<refCountReq>(pending.Count);
+        reqs = new List<DownloadRequest>(pending.Count);
 
         // A cached name equal to a pending one is unchanged and kept; cached names missing from
         // the list are deleted at the end.
@@ -121,7 +121,7 @@ public class DownloadManager : MonoBehaviour
             string key = downloads[currentDownloadIndex];
             numberOfConcurrentDownloads++;
             DebugLog("Download (new) " + key);
-            refCountReq newReq = new refCountReq();
+            DownloadRequest newReq = new DownloadRequest();
             newReq.key = key;
             newReq.retries = 0;
             reqs.Add(newReq);
@@ -231,7 +231,7 @@ public class DownloadManager : MonoBehaviour
         UIController.GetInstance().MoveForward(string.Empty);
     }
 
-    class refCountReq
+    class DownloadRequest
     {
         public string key;
         public int retries;
@@ -241,13 +241,13 @@ public class DownloadManager : MonoBehaviour
 
     private void AmazonCallback(AmazonServiceResult<GetObjectRequest, GetObjectResponse> responseObject)
     {
-        string response1 = responseObject.Request.Key;
+        string requestKey = responseObject.Request.Key;
         // The request key holds the asset path prefix; only the file name after the last '/' is
         // matched and cached.
-        string file = response1.Substring(response1.LastIndexOf('/') + 1);
+        string file = requestKey.Substring(requestKey.LastIndexOf('/') + 1);
         bool success = false;
         
-        refCountReq req  = null;
+        DownloadRequest req  = null;
         for (int i = 0; i < reqs.Count; i++)
         { 
             if (reqs[i].key == file)
@@ -305,7 +305,7 @@ public class DownloadManager : MonoBehaviour
                 {
                     req.retries++;
                     
-                    S3Manager.GetInstance().GetObjectAsync(URLManager.GetBucketName(), response1,
+                    S3Manager.GetInstance().GetObjectAsync(URLManager.GetBucketName(), requestKey,
                         AmazonCallback, null);
                     DebugLog("Retry " + file + " (" + req.retries + ")");
                     

@@ -633,23 +633,23 @@ public class GameState : BaseManager
     {
         string fullPath = Utils.dataPath + filePath;
 
-        StreamWriter stWrite = null;
+        StreamWriter writer = null;
 
         // Both branches write from the start of the file, since StreamWriter on an existing path
         // overwrites it.
         if (File.Exists(fullPath))
         {
             // Create a file to write to.
-            stWrite = new StreamWriter(Utils.dataPath + filePath);
+            writer = new StreamWriter(Utils.dataPath + filePath);
         }
         else
         {
             // Create a file to write to.   
             Directory.CreateDirectory(Path.GetDirectoryName(Utils.dataPath));
-            stWrite = File.CreateText(fullPath);
+            writer = File.CreateText(fullPath);
         }
 
-        return stWrite;
+        return writer;
     }
 
     static public string LoadText(string filePath)

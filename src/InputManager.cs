@@ -107,7 +107,7 @@ public class InputManager : MonoBehaviour
         return _exitToHome;
     }
 
-    public static void SetDefaultControllerOject(GameObject go)
+    public static void SetDefaultControllerObject(GameObject go)
     {
         UICamera.selectedObject = go;
     }

@@ -66,10 +66,10 @@ public class Player : MonoBehaviour
     {
         if ( oDust == null ) return;
 
-        ParticleSystem.MainModule m = oDust.main;
-        ParticleSystem.MinMaxGradient x = m.startColor;
-        x.colorMin = color;
-        x.colorMax = color;
-        m.startColor = x;
+        ParticleSystem.MainModule main = oDust.main;
+        ParticleSystem.MinMaxGradient gradient = main.startColor;
+        gradient.colorMin = color;
+        gradient.colorMax = color;
+        main.startColor = gradient;
     }
 }

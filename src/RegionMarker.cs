@@ -12,7 +12,7 @@ public class RegionMarker : MonoBehaviour
     /// A neighbour the player does not own can be bought only while one of the regions next to it
     /// is owned; otherwise it is locked. Owned neighbours are left as they are.
     /// </summary>
-    public void UpdateNeightborLocks()
+    public void UpdateNeighborLocks()
     {
         foreach (RegionMarker neighbor in Neighbors)
         {

@@ -274,9 +274,9 @@ public class ScreenMissionSelect : ScreenBase {
 			
 			// A cost of zero opens the confirm popup even with negative currency.
 			if (GameState.GetInstance().Currency >= purchaseCost || purchaseCost == 0) {
-				string warWinStr = Localization.Get("STR_ARE_YOU_SURE_UNLOCK_REGION", true);
-				string locWinStr = Localization.Get("STR_REGION_" + _selection.GetId().ToString().ToUpper(), true);
-				string areYouSureBuyRegion = string.Format(warWinStr, locWinStr, Utils.FormatLargeInteger(purchaseCost));
+				string confirmFormat = Localization.Get("STR_ARE_YOU_SURE_UNLOCK_REGION", true);
+				string regionName = Localization.Get("STR_REGION_" + _selection.GetId().ToString().ToUpper(), true);
+				string areYouSureBuyRegion = string.Format(confirmFormat, regionName, Utils.FormatLargeInteger(purchaseCost));
 
 				UIController.GetInstance().LoadPopup(
 					"STR_ARE_YOU_SURE", areYouSureBuyRegion, "STR_YES", "STR_NO",
@@ -351,7 +351,7 @@ public class ScreenMissionSelect : ScreenBase {
 			// Lock neighbors
 			
 			RegionMarker region = _selection.transform.GetComponentInParent<RegionMarker>();
-			region.UpdateNeightborLocks();
+			region.UpdateNeighborLocks();
 			
 			// Tell other regions the price might have changed
 			ButtonRegion[] regions = GetComponentsInChildren<ButtonRegion>();

@@ -547,15 +547,15 @@ public class ScreenResults : ScreenBase
 		}
 	}
 	
-	private int GenericCount(int current, int origin, int target, float duration, UILabel text, bool distance)
+	private int GenericCount(int current, int origin, int target, float duration, UILabel label, bool isDistance)
 	{
 		int count = Utils.CountTowardsTarget(current, origin, target, duration);
 
-		if(distance)
+		if(isDistance)
 		{
-			text.text = Utils.FormatDistance(count, true, true);
+			label.text = Utils.FormatDistance(count, true, true);
 		}else{
-			text.text = "x " + Utils.FormatLargeInteger(count);
+			label.text = "x " + Utils.FormatLargeInteger(count);
 		}
 
 		// Advances only when the count hits the target exactly, so the count helper has to land on
@@ -694,15 +694,15 @@ public class ScreenResults : ScreenBase
 	{
 		// Six entries per board, matching the six reveal steps and the six rank, name, score and
 		// icon labels.
-		int n = 6;
+		int size = 6;
 
-		_warpstone = new AchievementsAndLeaderboards.Leaderboard(n);
-		_kills = new AchievementsAndLeaderboards.Leaderboard(n);;
-		_distance = new AchievementsAndLeaderboards.Leaderboard(n);;
+		_warpstone = new AchievementsAndLeaderboards.Leaderboard(size);
+		_kills = new AchievementsAndLeaderboards.Leaderboard(size);
+		_distance = new AchievementsAndLeaderboards.Leaderboard(size);
 		
-		_localScores = new AchievementsAndLeaderboards.Score[n];
+		_localScores = new AchievementsAndLeaderboards.Score[size];
 		
-		for(int i=0; i<n; i++)
+		for(int i=0; i<size; i++)
 		{
 			_localScores[i] = new AchievementsAndLeaderboards.Score();
 		}
@@ -749,8 +749,8 @@ public class ScreenResults : ScreenBase
 		{
 			if(leaderboard.leaderboard.scores != null)
 			{
-				int num = Mathf.Min(leaderboard.cachedScores.Length, leaderboard.leaderboard.scores.Length);
-				string[] userIds = new string[num];
+				int count = Mathf.Min(leaderboard.cachedScores.Length, leaderboard.leaderboard.scores.Length);
+				string[] userIds = new string[count];
 
 				CacheLeaderboardScores(leaderboard, leaderboard.leaderboard.scores, userIds);
 
@@ -767,9 +767,7 @@ public class ScreenResults : ScreenBase
 	
 	private void CacheLeaderboardScores(AchievementsAndLeaderboards.Leaderboard leaderboard, UnityEngine.SocialPlatforms.IScore[] scores, string[] userIds)
 	{
-		int num = userIds.Length;
-		
-		for(int i=0; i<num; i++)
+		for(int i=0; i<userIds.Length; i++)
 		{
 			int rank = scores[i].rank;
 			// Service ranks start at 1 and are converted to array slots. A rank above the array
@@ -847,18 +845,18 @@ public class ScreenResults : ScreenBase
 	{
 		if(AchievementsAndLeaderboards.SignedInToGameServices())
 		{
-			string lid = AchievementsAndLeaderboards.GetLeaderboardID(name);
+			string leaderboardId = AchievementsAndLeaderboards.GetLeaderboardID(name);
 			
 			leaderboard.isDone = false;
 			leaderboard.isValid = false;
 			// Requests ranks 1 to 6.
-			leaderboard.leaderboard = AchievementsAndLeaderboards.CreateLeaderboard(lid, 1, 6);
+			leaderboard.leaderboard = AchievementsAndLeaderboards.CreateLeaderboard(leaderboardId, 1, 6);
 
 			if(leaderboard.leaderboard != null)
 			{
 				// fetch them
 				GooglePlayGames.PlayGamesPlatform.Instance.LoadScores(
-					lid,
+					leaderboardId,
 					LeaderboardStart.TopScores,
 					6,
 					LeaderboardCollection.Public,
@@ -871,8 +869,8 @@ public class ScreenResults : ScreenBase
 						
 						if(success)
 						{
-							int num = Mathf.Min(leaderboard.cachedScores.Length, scoreData.Scores.Length);
-							string[] userIds = new string[num];
+							int count = Mathf.Min(leaderboard.cachedScores.Length, scoreData.Scores.Length);
+							string[] userIds = new string[count];
 							
 							CacheLeaderboardScores(leaderboard, scoreData.Scores, userIds);
 							
@@ -942,29 +940,29 @@ public class ScreenResults : ScreenBase
 		bool foundPlayer = false;
 		bool drawLeaderboard = false;
 		
-		int n;
+		int playerScore;
 		string singular;
 		string plural;
-		AchievementsAndLeaderboards.Score[] s;
-		AchievementsAndLeaderboards.Leaderboard l = null;
+		AchievementsAndLeaderboards.Score[] scores;
+		AchievementsAndLeaderboards.Leaderboard leaderboard = null;
 		
 		switch(_leaderboardType)
 		{
-			case Leaderboards.DISTANCE: l = _distance; break;
-			case Leaderboards.KILLS: l = _kills; break;
-			case Leaderboards.WARPSTONE: l = _warpstone; break;
+			case Leaderboards.DISTANCE: leaderboard = _distance; break;
+			case Leaderboards.KILLS: leaderboard = _kills; break;
+			case Leaderboards.WARPSTONE: leaderboard = _warpstone; break;
 		}
 		
-		singular = l.unitSingular;
-		plural = l.unitPlural;
-		s = l.cachedScores;
-		n = l.playerScore;
+		singular = leaderboard.unitSingular;
+		plural = leaderboard.unitPlural;
+		scores = leaderboard.cachedScores;
+		playerScore = leaderboard.playerScore;
 		
 		if(_localLeaderboards)
 		{
 			DebugLog("Format local leaderboards");
 			
-			s = _localScores;
+			scores = _localScores;
 			drawLeaderboard = true;
 		}else{
 			DebugLog("Format remote leaderboards");
@@ -972,10 +970,10 @@ public class ScreenResults : ScreenBase
 			if(!AchievementsAndLeaderboards.SignedInToGameServices())
 			{
 				oNoLeaderboard.text = Localization.Get("STR_NO_LEADERBOARD_GOOGLEPLAY");
-			}else if(l.isDone && !l.isValid)
+			}else if(leaderboard.isDone && !leaderboard.isValid)
 			{
 				oNoLeaderboard.text = Localization.Get("STR_NO_LEADERBOARD_ERROR");
-			}else if(!l.isDone)
+			}else if(!leaderboard.isDone)
 			{
 				oNoLeaderboard.text = Localization.Get("STR_NO_LEADERBOARD_PLEASE_WAIT");
 			}else{
@@ -997,14 +995,14 @@ public class ScreenResults : ScreenBase
 			oSeparator.enabled = false;
 			_leaderboardSeparator = false;
 			
-			for(int i=0; i<s.Length; i++)
+			for(int i=0; i<scores.Length; i++)
 			{
 				int rank = i + 1;
 
 				bool isPlayer = false;
 				
-				int score = s[i].score;
-				string name = s[i].name;
+				int score = scores[i].score;
+				string name = scores[i].name;
 				
 				// A score of -1 marks an empty slot, shown with a dash and no score.
 				if(score == -1)
@@ -1018,12 +1016,12 @@ public class ScreenResults : ScreenBase
 					oRanks[i].text = rank.ToString();
 					oScores[i].text = Utils.FormatLargeInteger(score);
 					
-					if(s[i].isPlayer)
+					if(scores[i].isPlayer)
 					{
 						isPlayer = true;
 						foundPlayer = true;
 					}else{
-						if(_localLeaderboards && !foundPlayer && score == n)
+						if(_localLeaderboards && !foundPlayer && score == playerScore)
 						{
 							isPlayer = true;
 							foundPlayer = true;
@@ -1038,7 +1036,7 @@ public class ScreenResults : ScreenBase
 								
 								oNames[i].text = GameState.GetInstance().PlayerName;
 								oRanks[i].text = "-";
-								oScores[i].text = Utils.FormatLargeInteger(n);
+								oScores[i].text = Utils.FormatLargeInteger(playerScore);
 								
 								_leaderboardSeparator = true;
 							}
@@ -1054,9 +1052,9 @@ public class ScreenResults : ScreenBase
 					oScores[i].text =  oScores[i].text + plural;
 				}
 
-				oIcons[i].enabled = l.showIcon;
+				oIcons[i].enabled = leaderboard.showIcon;
 				
-				if(l.showIcon)
+				if(leaderboard.showIcon)
 				{
 					// Padding leaves room for the currency icon that sits after the score text.
 					oScores[i].text = oScores[i].text + "    ";

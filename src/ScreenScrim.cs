@@ -17,12 +17,12 @@ public class ScreenScrim : MonoBehaviour
 
     private const int TweenGroupFadeFromBlack = 1;
 
-    private UITexture _script = null;
+    private UITexture _texture = null;
 
     void Awake()
     {
-        _script = GetComponent<UITexture>();
-        if ( _script == null )
+        _texture = GetComponent<UITexture>();
+        if ( _texture == null )
         {
             Debug.LogError( "UITexture not found for scrim" );
         }
@@ -31,14 +31,14 @@ public class ScreenScrim : MonoBehaviour
 	public void SetToClear()
 	{
 	    DebugLog ("ScreenScrim:SetToClear");
-        _script.alpha = 0.0f;
+        _texture.alpha = 0.0f;
         _isFading = false;
     }
 
     public void SetToOpaque( bool showText )
 	{
 	    DebugLog ("ScreenScrim:SetToOpaque");
-        _script.alpha = 1.0f;
+        _texture.alpha = 1.0f;
         _isFading = false;
         oText.enabled = showText;
 	}
@@ -49,8 +49,8 @@ public class ScreenScrim : MonoBehaviour
     /// </summary>
     private void InitializeFade( int group )
     {
-        TweenAlpha[] scripts = GetComponents<TweenAlpha>();
-        foreach ( TweenAlpha alphaTween in scripts )
+        TweenAlpha[] tweens = GetComponents<TweenAlpha>();
+        foreach ( TweenAlpha alphaTween in tweens )
         {
             if (alphaTween.tweenGroup == group )
             {
@@ -74,7 +74,7 @@ public class ScreenScrim : MonoBehaviour
         oText.enabled = showText;
     }
 
-    public void FadeFromloading()
+    public void FadeFromLoading()
     {
         DebugLog("ScreenScrim:FadeFromScrim");
         InitializeFade( TweenGroupFadeFromBlack );
@@ -97,7 +97,7 @@ public class ScreenScrim : MonoBehaviour
 
     public float GetOpacity()
     {
-    	return( _script.alpha );
+    	return( _texture.alpha );
     }
 
     private void DebugLog(string message)

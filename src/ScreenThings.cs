@@ -436,7 +436,7 @@ public class ScreenThings : ScreenBase
 
     private void UpdateInfo(Things.ThingInfo info)
     {
-        int num = GetNumKills(info.Id);
+        int numKills = GetNumKills(info.Id);
 
         if(_currentThing != null)
         {
@@ -448,15 +448,15 @@ public class ScreenThings : ScreenBase
 
         // One kill uses the singular string and more than one the plural; zero kills hide
         // everything and make the model dark.
-        if(num == 1)
+        if(numKills == 1)
         {
-            oNumKilled.text = num + " " + Localization.Get("STR_KILLED");
+            oNumKilled.text = numKills + " " + Localization.Get("STR_KILLED");
 
             Shader.SetGlobalColor("_EnvironmentColor", Color.white);
         }
-        else if(num > 1)
+        else if(numKills > 1)
         {
-            oNumKilled.text = num + " " + Localization.Get("STR_KILLED_PLURAL");
+            oNumKilled.text = numKills + " " + Localization.Get("STR_KILLED_PLURAL");
 
             Shader.SetGlobalColor("_EnvironmentColor", Color.white);
         }

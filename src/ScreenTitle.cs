@@ -117,7 +117,7 @@ public class ScreenTitle : ScreenBase
         else
         {
             // On "no", controller focus goes back to this screen so submit input reaches it again.
-            InputManager.SetDefaultControllerOject(this.gameObject);
+            InputManager.SetDefaultControllerObject(this.gameObject);
         }
     }
     

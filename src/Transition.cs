@@ -15,7 +15,7 @@ public class Transition : ScreenScrim
 
     public void FadeFromScrim()
     {
-        FadeFromloading();
+        FadeFromLoading();
     }
 
     public void SetToOpaque()

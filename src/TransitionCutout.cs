@@ -12,6 +12,6 @@ public class TransitionCutout : ScreenScrim
 
     public void AnimateToClear()
     {
-        FadeFromloading();
+        FadeFromLoading();
     }
 }

@@ -34,8 +34,8 @@ public class TutorialHand : MonoBehaviour {
 	public void SetCircleOffset (float x)
 	{
 		// localPosition returns a struct copy, so edit it then write it back.
-		var t = oCircle.transform.localPosition;
-		t.x = x;
-		oCircle.transform.localPosition = t;
+		var pos = oCircle.transform.localPosition;
+		pos.x = x;
+		oCircle.transform.localPosition = pos;
 	}
 }

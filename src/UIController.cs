@@ -170,7 +170,7 @@ public class UIController : FiniteStateMachine<UIController.State>
 
     private VersionParser GetVersionParser()
     {
-        VersionParser config = null;
+        VersionParser versionParser = null;
 
         GameObject cdn = GameObject.Find("CDN");
         if (null == cdn)
@@ -179,19 +179,19 @@ public class UIController : FiniteStateMachine<UIController.State>
         }
         else
         {
-            config = cdn.GetComponent<VersionParser>();
-            if (null == config)
+            versionParser = cdn.GetComponent<VersionParser>();
+            if (null == versionParser)
             {
                 Debug.LogError("Unable to find VersionParser on CDN GameObject! You must attach VersionParser to the object called CDN in the main scene.");
             }
         }
 
-        return config;
+        return versionParser;
     }
 
     private DownloadManager GetDownloadManager()
     {
-        DownloadManager config = null;
+        DownloadManager downloadManager = null;
 
         GameObject cdn = GameObject.Find("CDN");
         if (null == cdn)
@@ -200,14 +200,14 @@ public class UIController : FiniteStateMachine<UIController.State>
         }
         else
         {
-            config = cdn.GetComponent<DownloadManager>();
-            if (null == config)
+            downloadManager = cdn.GetComponent<DownloadManager>();
+            if (null == downloadManager)
             {
                 Debug.LogError("Unable to find DownloadManager on CDN GameObject! You must attach DownloadManager to the object called CDN in the main scene.");
             }
         }
 
-        return config;
+        return downloadManager;
     }
 
     public void myCustomInput()
@@ -486,10 +486,10 @@ public class UIController : FiniteStateMachine<UIController.State>
     #region InDownloadVersions
     IEnumerator InDownloadVersions_Start()
     {
-        VersionParser config = GetVersionParser();
-        if (null != config)
+        VersionParser versionParser = GetVersionParser();
+        if (null != versionParser)
         {
-            config.StartDownloadAndParseAsync();
+            versionParser.StartDownloadAndParseAsync();
         }
         else
         {
@@ -504,8 +504,8 @@ public class UIController : FiniteStateMachine<UIController.State>
     #region InDownloadAssets
     IEnumerator InDownloadAssets_Start()
     {
-        DownloadManager config = GetDownloadManager();
-        if (null != config)
+        DownloadManager downloadManager = GetDownloadManager();
+        if (null != downloadManager)
         {
 			// The flag is consumed before branching, so a content check happens once per request.
 			// Later entries into this state run a full download.
@@ -514,7 +514,7 @@ public class UIController : FiniteStateMachine<UIController.State>
 				checkForNewContent = false;
 	            // Each property is read through a fresh GetVersionParser lookup. That does a scene
 	            // search for "CDN" every time, and this line does it twice.
-	            if (config.IsDownloadRequired(GetVersionParser().PendingDownloads, GetVersionParser().CachedDownloads))
+	            if (downloadManager.IsDownloadRequired(GetVersionParser().PendingDownloads, GetVersionParser().CachedDownloads))
 	            {
 	                MoveForward("reboot");
 	            }
@@ -524,7 +524,7 @@ public class UIController : FiniteStateMachine<UIController.State>
 	            }
 			}
 			else
-            	config.StartAllDownloadsAsync(GetVersionParser().PendingDownloads, GetVersionParser().CachedDownloads);
+            	downloadManager.StartAllDownloadsAsync(GetVersionParser().PendingDownloads, GetVersionParser().CachedDownloads);
         }
         else
         {
@@ -1871,15 +1871,15 @@ public class UIController : FiniteStateMachine<UIController.State>
     }
 
     /// <summary>
-    /// The input is a UI-space position despite the parameter name. It goes UI world to screen,
+    /// The input is a UI-space position. It goes UI world to screen,
     /// then screen to game world, and the z of the intermediate value sets the game-world depth.
     /// </summary>
-    public Vector3 TransformUIScreenPositionToWorldPosition(Vector3 screenPos, bool ingame)
+    public Vector3 TransformUIScreenPositionToWorldPosition(Vector3 uiWorldPos, bool ingame)
     {
         UICamera camera = ingame ? _UICameraIG : _UICameraFE;
 
-        Vector3 worldPos = camera.GetComponent<Camera>().WorldToScreenPoint(screenPos);
-        return _gameCamera.ScreenToWorldPoint(worldPos);
+        Vector3 screenPoint = camera.GetComponent<Camera>().WorldToScreenPoint(uiWorldPos);
+        return _gameCamera.ScreenToWorldPoint(screenPoint);
     }
 
     #endregion
@@ -1928,10 +1928,10 @@ public class UIController : FiniteStateMachine<UIController.State>
     {
         TutorialHand.gameObject.SetActive(true);
         TutorialHand.transform.position = position;
-        Vector3 ot = TutorialHand.transform.localPosition;
-        ot.x += offset.x;
-        ot.y += offset.y;
-        TutorialHand.transform.localPosition = ot;
+        Vector3 localPos = TutorialHand.transform.localPosition;
+        localPos.x += offset.x;
+        localPos.y += offset.y;
+        TutorialHand.transform.localPosition = localPos;
 
         TutorialHand.transform.localScale = new Vector3(xscale, 1, 1);
         TutorialHand.SetCircleOffset(circleOffset);

@@ -40,15 +40,15 @@ public class VersionParser : MonoBehaviour
         _pendingDownloads = new List<string>();
 
         // FIRST: download cached version file from disk
-        string cachedVersion = URLManager.GetCachePathForSystemIO() + "_version.txt";
+        string cachedVersionPath = URLManager.GetCachePathForSystemIO() + "_version.txt";
         // With no cached version file the cached list stays empty, and every asset in the remote
         // manifest then counts as new.
-        if ( File.Exists(cachedVersion) )
+        if ( File.Exists(cachedVersionPath) )
         {
             string versionText = null;
             {
                 DebugLog("Downloading version.txt (CACHED)");
-                using ( StreamReader inStream = new StreamReader( cachedVersion ) )
+                using ( StreamReader inStream = new StreamReader( cachedVersionPath ) )
                     versionText = inStream.ReadToEnd();
             }
             {

@@ -20,7 +20,7 @@ public class WorldMap : MonoBehaviour
     {
         foreach (RegionMarker region in GetComponentsInChildren<RegionMarker>())
         {
-            region.UpdateNeightborLocks();
+            region.UpdateNeighborLocks();
         }
 
         // No region played yet: start on the tutorial's.

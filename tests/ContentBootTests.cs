@@ -75,7 +75,7 @@ public class ContentBootTests
         Assert.Equal("new", File.ReadAllText(Cache("ui_" + Md5B)));
         Assert.False(File.Exists(Cache("ui_" + Md5A)));
         Assert.Equal(new[] { "name: keep", "name: ui_" + Md5B, "name: localization" }, File.ReadAllLines(Cache("_version.txt")));
-        Assert.Equal("ui_" + Md5B, BundleManager.GetInstance().GetInfo("ui").Fileame);
+        Assert.Equal("ui_" + Md5B, BundleManager.GetInstance().GetInfo("ui").Filename);
         Assert.True(BundleManager.IsCompleteSet());
         Assert.Equal("From the bundle", Localization.Get("STR_CONTENT_TEST"));
         Assert.NotEqual(State.InDownloadAssets, Now);
@@ -110,7 +110,7 @@ public class ContentBootTests
         TestEnv.Wait(3f);
         Assert.Equal(State.InTitle, Now);
         Assert.Equal(answer == "No", Engine.LoadedScenes.Contains("Reboot"));
-        Assert.Equal(answer == "Yes" ? "ui_" + Md5A : "ui_" + Md5B, BundleManager.GetInstance().GetInfo("ui").Fileame);
+        Assert.Equal(answer == "Yes" ? "ui_" + Md5A : "ui_" + Md5B, BundleManager.GetInstance().GetInfo("ui").Filename);
     }
 
     [Theory]
