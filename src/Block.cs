@@ -1,5 +1,4 @@
 using UnityEngine;
-using System.Xml.Schema;
 
 /* 
  * A base block that contains all the props

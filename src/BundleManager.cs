@@ -95,10 +95,10 @@ public class BundleManager : BaseManager
         Bundles.Add(key, info);
     }
 
-    // Add a new BundleInfo object
+    // Add a new BundleInfo object or point an existing one at a newer file
     public void UpdateBundleInfo(string filename)
     {
-        BundleInfo info = new BundleInfo(string.Empty);
+        BundleInfo info = null;
 
         string key = GetBundleKey(filename);
         DebugLog("Key for " + filename + " is " + key);

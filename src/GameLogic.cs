@@ -88,8 +88,8 @@ public class GameLogic: FiniteStateMachine<GameLogic.State>
 
     public void SetHUD(GameObject theHud)
     {
-        this._myHudGo = theHud;
-        this._myHud = this._myHudGo.GetComponent<ScreenHUD>();
+        _myHudGo = theHud;
+        _myHud = _myHudGo.GetComponent<ScreenHUD>();
     }
 
  
@@ -114,7 +114,7 @@ public class GameLogic: FiniteStateMachine<GameLogic.State>
             if (MainObjectPool.GetInstance().IsObjectTypePooled(objectsInScene[i].name))
             {
                 DebugLog("Repool pooled " + objectsInScene[i].name);
-                MainObjectPool.GetInstance().PoolObject(objectsInScene[i].gameObject);
+                MainObjectPool.GetInstance().PoolObject(objectsInScene[i]);
             }
             else
             {

@@ -410,9 +410,7 @@ public class GameState : BaseManager
     /// </summary>
     public void UnlockRegion(Regions.Id region)
     {
-        string warlord = null;
-
-        warlord = MapManager.GetInstance().GetStarterWarlord(region);
+        string warlord = MapManager.GetInstance().GetStarterWarlord(region);
 
         _gameStateData.Missions[(int)region].warlord = warlord;
         _gameStateData.Missions[(int)region].done = true;
@@ -569,8 +567,7 @@ public class GameState : BaseManager
 
     public void ResetState()
     {
-        GameStateData gsd = new GameStateData();
-        InstallNewGameStateData(gsd);
+        InstallNewGameStateData(new GameStateData());
         SaveLocally();
     }
 
@@ -639,12 +636,11 @@ public class GameState : BaseManager
         // overwrites it.
         if (File.Exists(fullPath))
         {
-            // Create a file to write to.
-            writer = new StreamWriter(Utils.dataPath + filePath);
+            writer = new StreamWriter(fullPath);
         }
         else
         {
-            // Create a file to write to.   
+            // Create a file to write to.
             Directory.CreateDirectory(Path.GetDirectoryName(Utils.dataPath));
             writer = File.CreateText(fullPath);
         }

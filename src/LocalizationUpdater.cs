@@ -16,8 +16,6 @@ public static class LocalizationUpdater
 {
     private const string LocalizationFile = "Localization.csv";
 
-    private static AmazonServiceCallback<GetObjectRequest, GetObjectResponse> asg;
-
     public static void StartDownloadLocalizationAsync()
     {
         S3Manager.GetInstance().GetObjectAsync(URLManager.GetBucketName(), LocalizationFile, AmazonCallback, null);

@@ -27,7 +27,7 @@ public class ObjectSpawn : MonoBehaviour
 
         for (int i = 0; i < Spawners.Length; i++)
         {
-            GameObject go = Instantiate(Spawners[i].oPrefab) as GameObject;
+            GameObject go = Instantiate(Spawners[i].oPrefab);
 
             go.transform.SetParent(parent, false);
         }

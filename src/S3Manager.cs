@@ -6,7 +6,7 @@ using Amazon.Runtime;
 using Amazon.CognitoIdentity;
 
 /**
- * S3Manager initiates the connection to the AWS S3 bucket and handles basic transactions sucf as get and post.
+ * S3Manager initiates the connection to the AWS S3 bucket and handles basic transactions such as get and post.
  */
 public class S3Manager : BaseManager
 {
@@ -132,8 +132,6 @@ public class S3Manager : BaseManager
     /// </summary>
     public bool ValidatePostResponse(AmazonServiceResult<PostObjectRequest, PostObjectResponse> responseObject, string prefix)
     {
-        PostObjectResponse response = responseObject.Response;
-
         if ( responseObject.Exception == null )
         {
             return true;

@@ -338,8 +338,7 @@ public class ScreenMissionSelect : ScreenBase {
 			string warlordName = GameState.GetInstance().GetRegionWarlord(regionId);
 
 			// The region is bought, so assign the first mission to the region.
-			MissionManager mm = MissionManager.GetInstance();
-			int missionId = mm.ChooseNewMission(regionId);
+			int missionId = MissionManager.GetInstance().ChooseNewMission(regionId);
 
 			GameState.GetInstance().SetMissionForRegion(regionId, missionId, 3);
 			// Saved before the neighbour and price refresh below, so the unlock and its mission

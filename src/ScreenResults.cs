@@ -290,14 +290,14 @@ public class ScreenResults : ScreenBase
 	{
 		InputManager.DisableInputs();
 
-		this.TransitionForward(null);
+		TransitionForward(null);
 	}
 
 	private void ActionQuit()
 	{
 		InputManager.DisableInputs();
 		
-		this.TransitionBackward();
+		TransitionBackward();
 	}
 	
 	// ********************************************************************************
@@ -410,7 +410,7 @@ public class ScreenResults : ScreenBase
 		FormatLeaderboards();
 		FormatLeaderboardTitle();
 		
-		if((int)_step > (int)Step.LEADERBOARD_DELAY)
+		if(_step > Step.LEADERBOARD_DELAY)
 		{
 			_step = Step.LEADERBOARD_DELAY;
 		}

@@ -28,7 +28,6 @@ public class ScreenStore : ScreenBase
 	void Populate()
 	{
 		int index = 0;
-		Vector3 resetPos = Vector3.zero;
 
 		oScrollView.ResetPosition();
 		

@@ -336,7 +336,7 @@ public class ScreenThings : ScreenBase
         }
         else
         {
-            _currentThing = GameObject.Instantiate(go) as GameObject;
+            _currentThing = GameObject.Instantiate(go);
 
             _currentThing.transform.parent = oDisplayBase.transform;
             _currentThing.transform.localPosition = tracker.Offset;
@@ -429,9 +429,7 @@ public class ScreenThings : ScreenBase
 
     private int GetNumKills(string id)
     {
-        int num = GameState.GetInstance().GetNumKills(id);
-
-        return num;
+        return GameState.GetInstance().GetNumKills(id);
     }
 
     private void UpdateInfo(Things.ThingInfo info)
@@ -440,7 +438,7 @@ public class ScreenThings : ScreenBase
 
         if(_currentThing != null)
         {
-            _currentThing.gameObject.SetActive(true);
+            _currentThing.SetActive(true);
         }
 
         oThingName.text = Localization.Get(info.Name);

@@ -89,7 +89,6 @@ public class UIController : FiniteStateMachine<UIController.State>
     private TutorialHand TutorialHand = null;
     public bool stopAllInputs = false;
     private RenderTexture rt = null;
-    private static OneSignal.NotificationOpened aso = null;
 
     /// <summary>
     /// Keeps one instance. A duplicate's GameObject is destroyed and _instance keeps the first.
@@ -289,8 +288,7 @@ public class UIController : FiniteStateMachine<UIController.State>
         if (rt == null) Debug.LogError("Unable to instantiate render texture for UI");
         DebugLog("Screen size is " + Screen.width + "," + Screen.height);
 
-        var c = go.GetComponent<Camera>();
-        c.targetTexture = rt;
+        go.GetComponent<Camera>().targetTexture = rt;
 
         var backTrans = _backCamera.GetComponent<Transition>();
         backTrans.Effect.SetTexture("_FrontTex", rt);
@@ -784,7 +782,7 @@ public class UIController : FiniteStateMachine<UIController.State>
 
         GameLogic.GetInstance().BeginLevel( _doomwheel );
 
-        // Show HUD agin
+        // Show HUD again
         ShowHUD();
 
         FadeFromBlack(FadeIsOverWeAreInGame);
@@ -1046,8 +1044,7 @@ public class UIController : FiniteStateMachine<UIController.State>
     void InThings_Start()
     {
         LoadScreen("Things");
-        ScreenThings st = CurrentScreen.GetComponent<ScreenThings>();
-        st.SetTypeOfThings(whereToBackup);
+        CurrentScreen.GetComponent<ScreenThings>().SetTypeOfThings(whereToBackup);
     }
 
     void InThings_End()
@@ -1366,7 +1363,7 @@ public class UIController : FiniteStateMachine<UIController.State>
     }
     #endregion
 
-    #region Forground
+    #region Foreground
     public void LoadForeground()
     {
         GameObject parent = RootPanel.gameObject;
@@ -1736,8 +1733,6 @@ public class UIController : FiniteStateMachine<UIController.State>
                 currentState = State.InResults;
                 break;
 
-            // Forward from results always replays the level. Leaving to the map goes through
-            // MoveBackward.
             case State.InResults:
                 // This is just for replaying the level. Moving to the mission select
                 // page is done with the MoveBackward function.
@@ -2003,7 +1998,7 @@ public class UIController : FiniteStateMachine<UIController.State>
     #endregion
 
     #region Logging
-    void DebugLog(String message)
+    void DebugLog(string message)
     {
     }
     #endregion
