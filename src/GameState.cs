@@ -85,7 +85,7 @@ public class GameState : BaseManager
 
             // Indexed by (int)Regions.Id throughout this class, so every region id must lie in
             // 0..37.
-            Missions = new MissionProgress[38];
+            Missions = new MissionProgress[(int)Regions.Id.MAX];
             
             // Indexed by (int)UIDoomWheel.Part, so part values must lie in 0..9.
             VisualUpgrades = new int[NUM_PARTS];
@@ -591,7 +591,7 @@ public class GameState : BaseManager
         if (IsComplete() == true)
         {
             // Stamps the client version string on every write.
-            _gameStateData.Client = "1.1.2";
+            _gameStateData.Client = Version.Full;
             SerializeToTextFile(_SAVE_FILE, _gameStateData);
         }
     }

@@ -78,7 +78,7 @@ public class ScreenMissionSelect : ScreenBase {
 		// lookup below searches under the scroll view or this screen.
 		NGUITools.AddChild(ScrollView.gameObject, map);
 		
-		oMissionBox.height = 80;
+		oMissionBox.height = (int)MinSize;
 		oMissionText.alpha = 0.0f;
 		oMissionTitle.alpha = 0.0f;
 		oMissionButton.alpha = 0.0f;

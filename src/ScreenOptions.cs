@@ -61,9 +61,9 @@ public class ScreenOptions : ScreenBase {
 	}
 	
 	private void Update() {
-		// Polls the on-screen keyboard each frame; 16 is passed as is, and a finished entry
+		// Polls the on-screen keyboard each frame with the name length limit; a finished entry
 		// becomes the player name.
-		if(Keyboard.ProcessKeyboard(16)) {
+		if(Keyboard.ProcessKeyboard(GameState.PLAYER_NAME_LENGTH)) {
 			GameState.GetInstance().PlayerName = Keyboard.GetText();
 			
 			Keyboard.CloseKeyboard();

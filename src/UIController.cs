@@ -1937,7 +1937,7 @@ public class UIController : FiniteStateMachine<UIController.State>
         Vector2 pos = Vector2.zero;
         Vector2 offset = Vector2.zero;
         GetInstance().GetBackButtonPosition(out pos, out offset);
-        GetInstance().SetTutorialPointer(pos, offset, 1.0f, -50);
+        GetInstance().SetTutorialPointer(pos, offset, 1.0f, k_tutorialHandCircleOffset);
     }
     #endregion
 
