@@ -6,7 +6,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// Content jobs that need no UIController: asset bundles from the cache, and the bundle editor's S3 uploads.
+// Content that needs no UIController: asset bundles from the cache, and the bundle editor's S3 uploads.
 public class ContentTests
 {
     internal const string Md5A = "0123456789abcdef0123456789abcdef";

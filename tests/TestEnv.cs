@@ -39,6 +39,6 @@ public static class TestEnv
         Directory.CreateDirectory(Path.Combine(root, "s3"));
         Environment.SetEnvironmentVariable("GAME_DATA", Path.Combine(root, "data"));
         Environment.SetEnvironmentVariable("S3_ROOT", Path.Combine(root, "s3"));
-        UnityEngine.Engine.Reset();
+        Engine.Reset();
     }
 }

@@ -1,5 +1,6 @@
-// Stand-in for Unity's Social API (UnityEngine.SocialPlatforms): never signed in; authenticating, reporting and loading answer failure at once.
+// Stand-in for Unity's Social API (UnityEngine.Social, UnityEngine.SocialPlatforms): never signed in; authenticating, reporting and loading answer failure at once.
 using System;
+using UnityEngine.SocialPlatforms;
 
 namespace UnityEngine.SocialPlatforms
 {
@@ -40,7 +41,10 @@ namespace UnityEngine.SocialPlatforms
         Range range { get; set; }
         IScore[] scores { get; }
     }
+}
 
+namespace UnityEngine
+{
     public static class Social
     {
         private class LocalUser : ILocalUser
@@ -59,7 +63,7 @@ namespace UnityEngine.SocialPlatforms
         private class Leaderboard : ILeaderboard
         {
             public string id { get; set; }
-            public Range range { get; set; }
+            public SocialPlatforms.Range range { get; set; }
             public IScore[] scores { get; private set; } = new IScore[0];
         }
 

@@ -3,8 +3,8 @@ using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
-// Camera and scenery jobs (issue 2), on objects built as a scene load does: inactive, fields set, activated.
-public class EngineJobsTests
+// Camera and scenery scripts, on objects built as a scene load does: inactive, fields set, activated.
+public class SceneryTests
 {
     static void Near(float expected, float actual, float eps = 0.01f)
     {
@@ -279,7 +279,7 @@ public class EngineJobsTests
         Assert.True(src.isPlaying);
     }
 
-    // Rules the jobs rest on.
+    // Rules the camera rests on.
 
     [Fact]
     public void CameraPicksTheFourByThreeAndSixteenByTenSlotsFromTheScreen()

@@ -6,7 +6,7 @@ using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
-public class NguiJobsTests
+public class NguiTests
 {
 	[Fact]
 	public void TutorialHandAlternatesEveryQuarterSecondOfRealTimeWhilePaused()
