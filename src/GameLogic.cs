@@ -1,6 +1,7 @@
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using System.Collections.Generic;
+using System.Linq;
 
 /// <summary>
 /// Runs one level. BeginLevel moves Idle to WaitingForGo, the end of the camera intro moves it to
@@ -398,7 +399,7 @@ public class GameLogic: FiniteStateMachine<GameLogic.State>
         int total = 0;
 
         // Sum of this run's kills; 0 when none were recorded.
-        int[] killCounts = System.Linq.Enumerable.ToArray(_enemiesKilled.Values);
+        int[] killCounts = _enemiesKilled.Values.ToArray();
 
         for( int i=0; i < killCounts.Length; i++ )
         {

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Collections.Generic;
+using System.Linq;
 
 using Newtonsoft.Json;
 
@@ -333,7 +334,7 @@ public class GameState : BaseManager
     {
         // Adds each run count onto the lifetime total. A name not seen before starts at its run
         // count.
-        foreach (string key in System.Linq.Enumerable.ToArray(kills.Keys))
+        foreach (string key in kills.Keys.ToArray())
         {
             if (_gameStateData.Kills.ContainsKey(key) == true)
             {
